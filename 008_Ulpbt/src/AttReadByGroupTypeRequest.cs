@@ -1,0 +1,14 @@
+namespace Ulpbt
+{
+    public class AttReadByGroupTypeRequest : AttReadByTypeRequest
+    {
+        public AttReadByGroupTypeRequest ()
+        {
+            OpCode = AttOpCode.ReadByGroupTypeRequest; 
+        }
+        
+        public AttReadByGroupTypeRequest (byte[] packet) : base(packet)
+        {
+        }
+    }
+}

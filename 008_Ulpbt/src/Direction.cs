@@ -1,0 +1,11 @@
+namespace Ulpbt
+{
+    public enum Direction
+    {
+        /// <summary>
+        /// OUT equals 0 and is the default.
+        /// </summary>
+        OUT,
+        IN
+    }
+}

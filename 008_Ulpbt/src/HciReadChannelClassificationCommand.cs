@@ -1,0 +1,36 @@
+using System;
+using Ulpbt;
+using hci_coder;
+
+namespace Ulpbt
+{
+    /// <summary>
+    /// Log wrapper for the LE read-channel-map command. It expects a
+    /// btle_cmd_param_le_read_channel_map_t.
+    /// </summary>
+    public class HciReadChannelClassificationCommand : HciCmdPacket
+    {
+        private btle_cmd_param_le_read_channel_map_t currentCommand;
+
+        /// <summary>
+        /// Initializes a new instance of the HciReadChannelClassificationCommand class.
+        /// </summary>
+        /// <param name="command">a valid btle command</param>
+        public HciReadChannelClassificationCommand(btle_cmd_t command) :
+            base(command)
+        {
+            // Any other command type leaves this field null, and ToString then throws.
+            this.currentCommand = command as btle_cmd_param_le_read_channel_map_t;
+        }
+
+        public override string ToString()
+        {
+            UInt16 connectionHandle = currentCommand.connection_handle;
+
+            string deviceStr = string.Format("{0}, ConnectionHandle: 0x{1:X4}",
+                base.ToString(),
+                connectionHandle);
+            return deviceStr;
+        }
+    }
+}
