@@ -58,8 +58,7 @@ namespace UlpbtUtils
         {
             try
             {
-                value.ToString(doubleFormat);
-                c.Text = string.Format("{0}", value);
+                c.Text = value.ToString(doubleFormat);
 
                 return true;
             }
