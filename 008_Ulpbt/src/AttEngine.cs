@@ -253,10 +253,6 @@ namespace Ulpbt
                     break;
                 case AttOpCode.ExecuteWriteResponse:
                     break;
-                case AttOpCode.InvalidPdu:
-                    break;
-                case AttOpCode.UnknownOpcode:
-                    break;
             } // End switch.
             
             //Next event will generate a response. Check if it'll be a defer response.
@@ -300,7 +296,7 @@ namespace Ulpbt
         {
             sduTimer.ProcessOpcode(opcode);
 
-            if (status == AttDeferredStatus.Ok)
+            if (status == AttDeferredStatus.Success)
             {
                 AttPacket attPacket = (AttPacket)sdu;
                 processAllTypes(attPacket);

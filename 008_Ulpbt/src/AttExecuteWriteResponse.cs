@@ -1,4 +1,3 @@
-using HCI_Coder;
 namespace Ulpbt
 {
     public class AttExecuteWriteResponse : AttPacket

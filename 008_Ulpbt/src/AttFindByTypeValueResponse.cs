@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using HCI_Coder;
 using UlpbtUtils;
 namespace Ulpbt
 {

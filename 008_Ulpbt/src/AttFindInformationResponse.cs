@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UlpbtUtils;
-using HCI_Coder;
 namespace Ulpbt
 {
     public class AttFindInformationResponse : AttPacket

@@ -1,5 +1,4 @@
 using System;
-using HCI_Coder;
 using UlpbtUtils;
 namespace Ulpbt
 {

@@ -1,4 +1,3 @@
-using HCI_Coder;
 using UlpbtUtils;
 namespace Ulpbt
 {

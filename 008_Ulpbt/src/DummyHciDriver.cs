@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using hci_coder;
-using hci_coder_net;
 
 namespace Ulpbt
 {

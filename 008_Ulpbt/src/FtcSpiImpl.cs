@@ -298,7 +298,7 @@ namespace Ulpbt
             byte LatencyTimer = 1;
             CheckStatus(ft2232.FTD2xx.SetLatencyTimer(LatencyTimer));
 
-            FT2232.cFTD2xx.FlowControl FlowControl = FT2232.cFTD2xx.FlowControl.FT_FLOW_NONE;
+            FT2232.cFTD2xx.FlowControl FlowControl = FT2232.cFTD2xx.FlowControl.None;
             byte Xon = 0;
             byte Xoff = 0;
             CheckStatus(ft2232.FTD2xx.SetFlowControl(FlowControl,
@@ -329,7 +329,7 @@ namespace Ulpbt
                 new byte[] { (byte)DeviceCmds.DISABLE_LOOPBACK },
                 ref BytesWritten));
 
-            CheckStatus(ft2232.FTD2xx.Purge((uint)(FT2232.cFTD2xx.FT_PURGE.FT_PURGE_RX | FT2232.cFTD2xx.FT_PURGE.FT_PURGE_TX)));
+            CheckStatus(ft2232.FTD2xx.Purge(FT2232.cFTD2xx.FT_PURGE_RX | FT2232.cFTD2xx.FT_PURGE_TX));
         }
 
         public void Close()
@@ -564,27 +564,27 @@ namespace Ulpbt
         {
             byte pinStates = GetPinStatesFromHw();
 
-            bool[] ret = new bool[Constants.NUMBER_OF_PINS];
+            bool[] ret = new bool[4];
             for (int i = 0; i < ret.Length; i++)
             {
                 ret[i] = false;
             }
 
-            if ((pinStates & (1 << (int)PinID.SCK)) == (1 << (int)PinID.SCK))
+            if ((pinStates & PIN_SCK) == PIN_SCK)
             {
-                ret[(int)PinID.SCK] = true;
+                ret[0] = true;
             }
-            if ((pinStates & (1 << (int)PinID.SI)) == (1 << (int)PinID.SI))
+            if ((pinStates & PIN_MOSI) == PIN_MOSI)
             {
-                ret[(int)PinID.SI] = true;
+                ret[1] = true;
             }
-            if ((pinStates & (1 << (int)PinID.SO)) == (1 << (int)PinID.SO))
+            if ((pinStates & PIN_MISO) == PIN_MISO)
             {
-                ret[(int)PinID.SO] = true;
+                ret[2] = true;
             }
-            if ((pinStates & (1 << (int)PinID.NCS)) == (1 << (int)PinID.NCS))
+            if ((pinStates & PIN_CS) == PIN_CS)
             {
-                ret[(int)PinID.NCS] = true;
+                ret[3] = true;
             }
 
             return ret;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using UlpbtUtils;
-using hci_coder_net;
 
 namespace Ulpbt
 {

@@ -12,6 +12,7 @@ namespace Ulpbt
         /// <summary>
         /// Bit flags that may be combined in the one-byte properties field.
         /// </summary>
+        None = 0x00,
         Broadcast = 0x01,
         Read = 0x02,
         WriteWithoutResponse = 0x04,

@@ -1,5 +1,4 @@
 using System;
-using _BLE_Utilities;
 
 namespace Ulpbt
 {

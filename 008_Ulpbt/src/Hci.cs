@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using hci_coder;
 using System.Diagnostics;
-using hci_coder_net;
 
 namespace Ulpbt
 {

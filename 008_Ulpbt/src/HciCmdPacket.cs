@@ -1,6 +1,6 @@
 using System;
 using hci_coder;
-using hci_coder_net;
+using UlpbtUtils;
 
 namespace Ulpbt
 {

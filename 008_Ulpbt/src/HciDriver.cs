@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
-using hci_coder_net;
 using hci_coder;
 using UlpbtUtils;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Ulpbt;
 using hci_coder;
-using hci_coder_net;
 
 namespace Ulpbt
 {

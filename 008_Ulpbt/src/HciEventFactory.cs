@@ -1,6 +1,5 @@
 using System;
 using hci_coder;
-using hci_coder_net;
 
 namespace Ulpbt
 {

@@ -243,7 +243,7 @@ namespace Ulpbt
             HciDataPacket dataPacket = HciDataPacket.Instantiate(packet);
 
             /// Some messages are not parsable as sdus, catch the exception.
-            if (Debugging.LogLevel == LogVerbosity.LOG_EVERYTHING)
+            if (Debugging.LogLevel == LogVerbosity.High)
             {
                 string message = GetDataPktDescription(dataPacket, tempString);
                 Debugging.DebugEntry(message); // Debug message
@@ -336,7 +336,7 @@ namespace Ulpbt
 
         private void LogDescription(HciEvent e, HciDataPacket datapkt)
         {
-            if (Debugging.LogLevel != LogVerbosity.LOG_EVERYTHING)
+            if (Debugging.LogLevel != LogVerbosity.High)
                             return;
 
             if (e != null) // Debug messages
@@ -565,7 +565,7 @@ namespace Ulpbt
                         {
                             doRun = false;
                             Debugging.Entry("ERROR! SPI POLLING TERMINATED! Was device unplugged?",
-                                LogVerbosity.LOG_ERROR);
+                                LogVerbosity.None);
                         }
 
                         if (hciDriverException != null)

@@ -210,6 +210,11 @@ namespace Ulpbt
             Open();
         }
 
+        public override void Open(string portId, string transport)
+        {
+            Open(portId);
+        }
+
         public override void Close()
         {
             StopProcessQueueThread();
@@ -245,6 +250,14 @@ namespace Ulpbt
             Debugging.Entry("Hardware reset not supported by HciH4Driver");
         }
 
+        /// <summary>
+        /// H4 is read as it arrives, not polled.
+        /// </summary>
+        public override byte[] GetPacket()
+        {
+            throw new NotSupportedException();
+        }
+
         public override void WriteEvent(byte[] packet)
         {
             WriteRaw((byte)HciH4PacketIndicator.HciEventPacket, packet);
@@ -263,7 +276,7 @@ namespace Ulpbt
 
         private void LogWriteData(byte[] packet)
         {
-            if (Debugging.LogLevel != LogVerbosity.Verbose)
+            if (Debugging.LogLevel != LogVerbosity.High)
             {
                 return;
             }
@@ -436,7 +449,7 @@ namespace Ulpbt
             int packetIndicatorOffset = 0;
             HciH4PacketIndicator indicator = (HciH4PacketIndicator)packet[packetIndicatorOffset];
             byte[] payload = GetPacketPayload(packet);
-            if (Debugging.LogLevel == LogVerbosity.Verbose)
+            if (Debugging.LogLevel == LogVerbosity.High)
             {
                 Debugging.DebugEntry(string.Format("Serial port read: {0}", (BitConverter.ToString(packet))));
             }
@@ -472,7 +485,7 @@ namespace Ulpbt
             {
                 Debugging.Entry("Error: Could not parse event packet.");
             }
-            else if (Debugging.LogLevel == LogVerbosity.Verbose)
+            else if (Debugging.LogLevel == LogVerbosity.High)
             {
                 Debugging.DebugEntry(evt.ToString());
             }
@@ -527,7 +540,7 @@ namespace Ulpbt
 
         private void PrintPacketDescription(HciDataPacket dataPacket)
         {
-            if (Debugging.LogLevel != LogVerbosity.Verbose)
+            if (Debugging.LogLevel != LogVerbosity.High)
             {
                 return;
             }
