@@ -189,7 +189,7 @@ namespace LEControlPanel
                 DiscoveryViewType = DiscoveryViewType.TreeView,
                 IoCapabilities = IoCapabilitiesEnum.KeyboardDisplay,
                 OobKeyPresent = false,
-                LogLevel = LogVerbosity.HighVerbosity,
+                LogLevel = LogVerbosity.High,
                 Baudrate = 1000000,
                 SerialPortFilter = SerialPortFilterEnum.KnownPorts,
                 AutoConnectionUpdateResponse = true,
@@ -275,9 +275,9 @@ namespace LEControlPanel
                 if (rbOobPresent.Checked) { options.OobKeyPresent = true; }
                 if (rbOobNotPresent.Checked) { options.OobKeyPresent = false; }
 
-                if (rbVerbosityLow.Checked) { options.LogLevel = LogVerbosity.LowVerbosity; }
-                if (rbVerbosityMedium.Checked) { options.LogLevel = LogVerbosity.MediumVerbosity; }
-                if (rbVerbosityHigh.Checked) { options.LogLevel = LogVerbosity.HighVerbosity; }
+                if (rbVerbosityLow.Checked) { options.LogLevel = LogVerbosity.None; }
+                if (rbVerbosityMedium.Checked) { options.LogLevel = LogVerbosity.Medium; }
+                if (rbVerbosityHigh.Checked) { options.LogLevel = LogVerbosity.High; }
 
                 if (rbOptionsShowKnownPorts.Checked) options.SerialPortFilter = SerialPortFilterEnum.KnownPorts;
                 if (rbOptionsShowAllPorts.Checked) options.SerialPortFilter = SerialPortFilterEnum.AllPorts;
@@ -333,9 +333,9 @@ namespace LEControlPanel
             AccessorMethods.CheckSetResult(AccessorMethods.SetBoolValue(rbOobPresent, options.OobKeyPresent == true), "OOB auth enabled");
             AccessorMethods.CheckSetResult(AccessorMethods.SetBoolValue(rbOobNotPresent, options.OobKeyPresent == false), "OOB auth disabled");
 
-            AccessorMethods.CheckSetResult(AccessorMethods.SetBoolValue(rbVerbosityLow, options.LogLevel == LogVerbosity.LowVerbosity), "Log verbosity low");
-            AccessorMethods.CheckSetResult(AccessorMethods.SetBoolValue(rbVerbosityMedium, options.LogLevel == LogVerbosity.MediumVerbosity), "Log verbosity medium");
-            AccessorMethods.CheckSetResult(AccessorMethods.SetBoolValue(rbVerbosityHigh, options.LogLevel == LogVerbosity.HighVerbosity), "Log verbosity high");
+            AccessorMethods.CheckSetResult(AccessorMethods.SetBoolValue(rbVerbosityLow, options.LogLevel == LogVerbosity.None), "Log verbosity low");
+            AccessorMethods.CheckSetResult(AccessorMethods.SetBoolValue(rbVerbosityMedium, options.LogLevel == LogVerbosity.Medium), "Log verbosity medium");
+            AccessorMethods.CheckSetResult(AccessorMethods.SetBoolValue(rbVerbosityHigh, options.LogLevel == LogVerbosity.High), "Log verbosity high");
             AccessorMethods.CheckSetResult(AccessorMethods.SetBoolValue(rbOptionsShowKnownPorts, options.SerialPortFilter == SerialPortFilterEnum.KnownPorts), "Show known serial ports");
             AccessorMethods.CheckSetResult(AccessorMethods.SetBoolValue(rbOptionsShowAllPorts, options.SerialPortFilter == SerialPortFilterEnum.AllPorts), "Show all serial ports");
             AccessorMethods.CheckSetResult(AccessorMethods.SetBoolValue(rbOptionsConnIntMin, options.AutoConnectonInterval == AutoConnectionIntervalEnum.Minimum), "Min conn int");
@@ -647,6 +647,10 @@ namespace LEControlPanel
 
         private void btnOptionsCancel_Click(object sender, EventArgs e)
         {
+            // The kept form shows the last accepted options again, so a later OK does not take
+            // the cancelled edits.
+            UpdateControlsFromOptions(options);
+            UpdateTrackBars(textBoxTrackBarList);
             this.Close();
         }
 

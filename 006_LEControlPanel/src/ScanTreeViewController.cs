@@ -342,13 +342,13 @@ namespace LEControlPanel
             foreach(var data in packetData)
             {
                 var packetType = data.GetPacketType();
-                if (packetType == AdvPacketDataType.AD_COMPLETE_NAME) 
+                if (packetType == AdvPacketDataType.CompleteLocalName) 
                 {
                     var completeName = data.GetContentAsString();
                     deviceInfo.Name = completeName;
                     return;
                 }
-                else if (packetType == AdvPacketDataType.AD_SHORT_NAME)
+                else if (packetType == AdvPacketDataType.ShortenedLocalName)
                 {
                     var shortName = data.GetContentAsString();
                     deviceInfo.Name = shortName;

@@ -295,8 +295,13 @@ namespace LEControlPanel
                 value |= onePositionValue;
             }
 
-            // Clearing every checkbox gives 0, which is below MinimumChannelMapValue, so the
-            // setter throws ArgumentException from inside the click handler.
+            // Clearing every checkbox gives 0, which is below MinimumChannelMapValue: that map is
+            // refused and the last valid one is ticked again.
+            if ( ! IsValidChannelMap( value ) )
+            {
+                UpdateCheckboxesFromValue();
+                return;
+            }
             ChannelMap = value;
             // The textbox is rewritten after ChannelMap is set. Its TextChanged parses the same
             // value back and re-applies it, with no change.

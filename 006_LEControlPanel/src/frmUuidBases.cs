@@ -29,7 +29,17 @@ public partial class frmUuidBases : Form
 
     private void initScriptOutputGrid()
     {
-        dgUuidBases.DataSource = _uuidBases;
+        // Mono's DataGridView cannot add a row to a bound list (its new row adds two items, then
+        // throws), so the grid holds its own rows: filled here, read back on OK. Mono also sizes
+        // AllCells columns over the new row before that row has its cells, so the mode is set last.
+        dgUuidBases.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.None;
+        dgUuidBases.Columns.Add("Name", "Name");
+        dgUuidBases.Columns.Add("Value", "Value");
+        foreach (var entry in _uuidBases)
+        {
+            dgUuidBases.Rows.Add(entry.Name, entry.Value);
+        }
+        dgUuidBases.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells;
     }
 
     public static BindingList<UuidBase> ParseUuidBaseStringCollection()
@@ -70,11 +80,12 @@ public partial class frmUuidBases : Form
     {
         var uuidBases = new StringCollection();
 
-        foreach (var entry in _uuidBases)
+        foreach (DataGridViewRow row in dgUuidBases.Rows)
         {
+            if (row.IsNewRow) continue;
             // Must use the same ':' separator that ParseUuidBaseStringCollection splits on, or
             // saved entries cannot be read back.
-            uuidBases.Add(string.Format("{0}:{1}", entry.Name, entry.Value));
+            uuidBases.Add(string.Format("{0}:{1}", row.Cells[dgNameColumnIndex].Value, row.Cells[dgUuidBaseColumnIndex].Value));
         }
         return uuidBases;
     }
@@ -88,8 +99,8 @@ public partial class frmUuidBases : Form
     private void dgUuidBases_CellValidating(object sender, DataGridViewCellValidatingEventArgs e)
     {
         // Only edited cells are checked, so leaving an untouched invalid cell does not block the
-        // user.
-        if (dgUuidBases.IsCurrentCellDirty)
+        // user. Mono never sets IsCurrentCellDirty, so the edit mode tells an edited cell.
+        if (dgUuidBases.IsCurrentCellInEditMode)
         {
             var name = validateName(e);
             var uuidBase = validateUuidBase(e);
