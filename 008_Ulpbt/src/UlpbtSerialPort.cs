@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.IO.Ports;
+using System.Threading;
 
 namespace Ulpbt
 {
@@ -8,6 +10,7 @@ namespace Ulpbt
     {
         private SerialPort serialPort;
         private bool _isOpen = false;
+        private Thread pollThread;
 
         public string PortName
         {
@@ -196,6 +199,37 @@ namespace Ulpbt
             // matches by target and method, so the new delegate instance is enough.
             serialPort.DataReceived -= new SerialDataReceivedEventHandler(OnDataReceived);
             serialPort.DataReceived += new SerialDataReceivedEventHandler(OnDataReceived);
+            // Mono's SerialPort never raises DataReceived, so there a thread watches for arriving bytes.
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                pollThread = new Thread(PollDataReceived);
+                pollThread.IsBackground = true;
+                pollThread.Start();
+            }
+        }
+
+        /// <summary>
+        /// Raises the data event while bytes wait, until the port closes or is opened again.
+        /// </summary>
+        private void PollDataReceived()
+        {
+            while (serialPort.IsOpen && pollThread == Thread.CurrentThread)
+            {
+                int bytesWaiting = 0;
+                try
+                {
+                    bytesWaiting = serialPort.BytesToRead;
+                }
+                catch (Exception)
+                {
+                    // The port closed between the check and the call.
+                }
+                if (bytesWaiting > 0)
+                {
+                    OnDataReceived(serialPort, null);
+                }
+                Thread.Sleep(1);
+            }
         }
 
         public virtual void Close()
@@ -230,7 +264,12 @@ namespace Ulpbt
         {
             string[] portNamesArray = SerialPort.GetPortNames();
             List<string> portNamesList = new List<string>(portNamesArray);
-            // Matching ignores case, so "com3" is kept, and names without that prefix are dropped.
+            // On Linux the ports are /dev/tty*, and pseudo-terminals (as the stand-in device's) /dev/pts/N.
+            if (Directory.Exists("/dev/pts"))
+            {
+                portNamesList.AddRange(Directory.GetFiles("/dev/pts"));
+            }
+            // Matching ignores case, so "com3" is kept, and names without a port prefix are dropped.
             List<string> comPortNamesList = portNamesList.FindAll(StartsWithCom);
             // Plain string order, so "COM10" sorts before "COM2".
             comPortNamesList.Sort();
@@ -239,7 +278,8 @@ namespace Ulpbt
 
         private bool StartsWithCom(string name)
         {
-            if (name.StartsWith("COM", true, null))
+            if (name.StartsWith("COM", true, null) || name.StartsWith("/dev/tty")
+                || (name.StartsWith("/dev/pts/") && char.IsDigit(name[name.Length - 1])))
             {
                 return true;
             }
