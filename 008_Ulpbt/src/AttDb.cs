@@ -176,8 +176,8 @@ namespace Ulpbt
 
             AttDbHead head = (AttDbHead)row["Head"];
 
-            // Check if read is valid according to the attribute's write setting.
-            bool readIsValid = checkIfValidOperation(head.Write, LinkState);
+            // Check if read is valid according to the attribute's read setting.
+            bool readIsValid = checkIfValidOperation(head.Read, LinkState);
 
             if (!readIsValid)
             {
@@ -199,15 +199,15 @@ namespace Ulpbt
         {
             List<AttAttributeData> foundList = new List<AttAttributeData>();
 
-            for (ushort i = startingHandle; i < endingHandle; i++)
+            for (int i = startingHandle; i <= endingHandle; i++)
             {
-                DataRow row = findRowFromHandle(i);
+                DataRow row = findRowFromHandle((ushort)i);
 
-                if (row != null)
+                if (row != null && (BtUuid)row["UUID"] == attributeType)
                 {
                     byte[] value = (byte[])row["Value"];
 
-                    AttAttributeData attrData = new AttAttributeData(i, value);
+                    AttAttributeData attrData = new AttAttributeData((ushort)i, value);
                     foundList.Add(attrData);
                 }
             }
@@ -230,7 +230,34 @@ namespace Ulpbt
         public List<AttHandlesInformation> FindByTypeValue(ushort startingHandle, ushort endingHandle,
             BtUuid attributeType, byte[] value)
         {
-            return null;
+            List<AttHandlesInformation> foundList = new List<AttHandlesInformation>();
+
+            for (int i = startingHandle; i <= endingHandle; i++)
+            {
+                DataRow row = findRowFromHandle((ushort)i);
+
+                if (row != null && (BtUuid)row["UUID"] == attributeType && ((byte[])row["Value"]).SequenceEqual(value))
+                {
+                    // The group ends before the next attribute of the same type, or at the last handle.
+                    ushort groupEnd = (ushort)i;
+                    foreach (DataRow next in dbTable.Select("Handle > " + i, "Handle"))
+                    {
+                        if ((BtUuid)next["UUID"] == attributeType)
+                        {
+                            break;
+                        }
+                        groupEnd = (ushort)next["Handle"];
+                    }
+                    foundList.Add(new AttHandlesInformation((ushort)i, groupEnd));
+                }
+            }
+
+            if (foundList.Count == 0)
+            {
+                throw new AttException(AttErrorCode.AttributeNotFound);
+            }
+
+            return foundList;
         }
 
         /// <summary>
@@ -243,15 +270,15 @@ namespace Ulpbt
         {
             List<AttHandleUuid> foundList = new List<AttHandleUuid>();
 
-            for (ushort i = startingHandle; i < endingHandle; i++)
+            for (int i = startingHandle; i <= endingHandle; i++)
             {
-                DataRow row = findRowFromHandle(i);
+                DataRow row = findRowFromHandle((ushort)i);
 
                 if (row != null)
                 {
                     BtUuid uuid = (BtUuid)row["UUID"];
 
-                    AttHandleUuid handleUuid = new AttHandleUuid(i, uuid);
+                    AttHandleUuid handleUuid = new AttHandleUuid((ushort)i, uuid);
                     foundList.Add(handleUuid);
                 }
             }

@@ -107,6 +107,10 @@ namespace Ulpbt
             responseRequestDictionary.Add(AttOpCode.ReadByTypeResponse, AttOpCode.ReadByTypeRequest);
             responseRequestDictionary.Add(AttOpCode.ReadResponse, AttOpCode.ReadRequest);
             responseRequestDictionary.Add(AttOpCode.WriteResponse, AttOpCode.WriteRequest);
+            responseRequestDictionary.Add(AttOpCode.ReadByGroupTypeResponse, AttOpCode.ReadByGroupTypeRequest);
+            responseRequestDictionary.Add(AttOpCode.ReadBlobResponse, AttOpCode.ReadBlobRequest);
+            responseRequestDictionary.Add(AttOpCode.PrepareWriteResponse, AttOpCode.PrepareWriteRequest);
+            responseRequestDictionary.Add(AttOpCode.ExecuteWriteResponse, AttOpCode.ExecuteWriteRequest);
         }
 
         private void initResponseRequestRelation()
@@ -132,15 +136,14 @@ namespace Ulpbt
 
         #region ImplementSduEngine
         /// <summary>
-        /// Find if the opcode has any related opcode. If not, start the response timer.
+        /// If the opcode is a request that gets a response, start the response timer.
         /// Send the request over the Bluetooth link.
         /// </summary>
         public void Send(L2capSdu sdu)
         {
             AttOpCode opcode = ((AttPacket)sdu).OpCode;
-            AttOpCode expectedOpcode = findExpectedOpcode(opcode);
 
-            if (expectedOpcode == 0)
+            if (responseRequestDictionary.ContainsValue(opcode))
             {
                 sduTimer.Opcode = (byte)opcode;
                 sduTimer.StartTimer();
@@ -220,18 +223,22 @@ namespace Ulpbt
                 case AttOpCode.ReadByTypeResponse:
                 case AttOpCode.ReadResponse:
                 case AttOpCode.WriteResponse:
-                case AttOpCode.HandleValueNotification:
-                    // Notifications
-                // Intentional fall-throughs
+                case AttOpCode.ReadBlobResponse:
+                case AttOpCode.ReadByGroupTypeResponse:
+                case AttOpCode.PrepareWriteResponse:
+                case AttOpCode.ExecuteWriteResponse:
                 case AttOpCode.HandleValueConfirmation:
                     processIncomingResponsePacket(attPacket);
+                    break;
+
+                // Notifications go to the delegate registered for their handle.
+                case AttOpCode.HandleValueNotification:
+                    invokeHandleCallback(((AttHandleValueNotification)attPacket).AttributeHandle, attPacket);
                     break;
 
                 // Not implemented yet.
                 // Intentional fall-throughs
                 case AttOpCode.ReadBlobRequest:
-                    break;
-                case AttOpCode.ReadBlobResponse:
                     break;
                 case AttOpCode.ReadMultipleRequest:
                     break;
@@ -239,19 +246,13 @@ namespace Ulpbt
                     break;
                 case AttOpCode.ReadByGroupTypeRequest:
                     break;
-                case AttOpCode.ReadByGroupTypeResponse:
-                    break;
                 case AttOpCode.WriteBlobRequest:
                     break;
                 case AttOpCode.WriteBlobResponse:
                     break;
                 case AttOpCode.PrepareWriteRequest:
                     break;
-                case AttOpCode.PrepareWriteResponse:
-                    break;
                 case AttOpCode.ExecuteWriteRequest:
-                    break;
-                case AttOpCode.ExecuteWriteResponse:
                     break;
             } // End switch.
             
@@ -338,6 +339,7 @@ namespace Ulpbt
                 
                 AttFindByTypeValueResponse findByTypeResponse = new AttFindByTypeValueResponse();
                 findByTypeResponse.HandlesInformationList = returnList;
+                response = findByTypeResponse;
             }
             catch (AttException e)
             {
@@ -496,6 +498,7 @@ namespace Ulpbt
         private AttPacket processHandleValueIndication(AttHandleValueIndication attPkt)
         {
             AttPacket response = null;
+            invokeHandleCallback(attPkt.AttributeHandle, attPkt);
             AttHandleValueConfirmation indConfirm = new AttHandleValueConfirmation();
             response = indConfirm;
             return response;
@@ -523,10 +526,11 @@ namespace Ulpbt
 
             Delegate method = findRegisteredOpcodeDelegate(opcode);
 
+            // The error ends the request's wait, whether or not anyone listens for it.
+            sduTimer.ProcessOpcode((byte)opcode);
             if (method != null)
             {
                 method.DynamicInvoke(attPkt);
-                sduTimer.StopTimer();
             }
         }
 
@@ -607,7 +611,7 @@ namespace Ulpbt
         /// <param name="sduOpcode">Specific Opcode which the method wants to be called on.</param>
         public virtual void RegisterSduOpcodeDelegate(SduResponseDelegate sduOpcodeDelegate, byte sduOpcode)
         {
-            sduOpcodeDelegateDictionary.Add(sduOpcode, sduOpcodeDelegate);
+            sduOpcodeDelegateDictionary[sduOpcode] = sduOpcodeDelegate;
         }
 
         /// <summary>
@@ -617,7 +621,7 @@ namespace Ulpbt
         /// <param name="handle">Specific handle which the method wants to be called on.</param>
         public virtual void RegisterHandleDelegate(SduHandleDelegate sduHandleDelegate, ushort handle)
         {
-            sduHandleDelegateDictionary.Add(handle, sduHandleDelegate);
+            sduHandleDelegateDictionary[handle] = sduHandleDelegate;
         }
 
         #endregion

@@ -26,7 +26,15 @@ namespace Ulpbt
         {
             addUshort(StartingHandle);
             addUshort(EndingHandle);
-            addUshort(AttributeType.Uuid16bit); 
+            // A 16-bit type goes as 2 octets, any other as its 128 bits.
+            if (AttributeType.HasBtBase())
+            {
+                addUshort(AttributeType.Uuid16bit);
+            }
+            else
+            {
+                addRange(AttributeType.Uuid128bit);
+            }
         }
         
         protected override void parseAttributeParameters (byte[] packet)

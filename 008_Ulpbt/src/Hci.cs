@@ -438,7 +438,7 @@ namespace Ulpbt
         {
             HciCmdPacket hciPacket = HciBuildHciSetEventMask(eventMask);
             driver.WriteCmd(hciPacket.GetPacket());
-            HciCommandCompleteEvent rspCmdCompleteEvent = WaitAndCheckCmdCompleteEvent(btle_cmd_opcode_t.BTLE_CMD_OPCODE_HOST_BUFFER_SIZE);
+            HciCommandCompleteEvent rspCmdCompleteEvent = WaitAndCheckCmdCompleteEvent(btle_cmd_opcode_t.HCI_CMD_LE_SET_EVENT_MASK);
             return rspCmdCompleteEvent;
         }
 
@@ -460,7 +460,7 @@ namespace Ulpbt
             {
                 throw new ArgumentException("Invalid event mask");
             }
-            setEventMaskCmd.opcode = btle_cmd_opcode_t.BTLE_CMD_OPCODE_HOST_BUFFER_SIZE;
+            setEventMaskCmd.opcode = btle_cmd_opcode_t.HCI_CMD_LE_SET_EVENT_MASK;
             setEventMaskCmd.event_mask = arr;
 
             HciCmdPacket hciPacket = EncodeCommand(setEventMaskCmd);
@@ -980,13 +980,17 @@ namespace Ulpbt
                                                            ushort maxLength)
         {
             HciCmdPacket hciPacket = HciBuildHciCreateLLConnection(scanInterval, scanWindow, whiteList, addressTypePeer, peerAddress, addressTypeOwn, connIntervalMin, connIntervalMax, connLatency, connTimeout, encrypted, minLength, maxLength);
-            // The raw scanInterval count is passed to SetTimeout. No default is restored in this
-            // method, so later waits keep the resulting timeout until another SetTimeout call
-            // changes it.
-            SetTimeout(scanInterval);
-            driver.WriteCmd(hciPacket.GetPacket());
-            HciCommandStatusEvent cmdStatusEvent = WaitAndCheckCmdStatusEvent(btle_cmd_opcode_t.BTLE_CMD_OPCODE_LE_CREATE_CONNECTION);
-            return cmdStatusEvent;
+            // The scan interval is in 0.625 ms units; the default timeout comes back afterwards.
+            SetTimeout((int)(scanInterval * 0.625));
+            try
+            {
+                driver.WriteCmd(hciPacket.GetPacket());
+                return WaitAndCheckCmdStatusEvent(btle_cmd_opcode_t.BTLE_CMD_OPCODE_LE_CREATE_CONNECTION);
+            }
+            finally
+            {
+                SetDefaultTimeout();
+            }
         }
 
         /// <summary>
@@ -1213,8 +1217,6 @@ namespace Ulpbt
                                                           double minLength,
                                                           double maxLength)
         {
-            // minLength alone drives both the range check and both CE length fields.
-            double length = minLength; 
             if (connInterval < 7.5d || connInterval > 4000d)
             {
                 throw new ArgumentException("connInterval out of bounds (7.5 <= connInterval <= 4000)");
@@ -1229,7 +1231,7 @@ namespace Ulpbt
             }
             // The length in milliseconds must be at least one 0.625 ms unit and at most twice the
             // connection interval. For example, a 30 ms interval allows up to 60 ms.
-            if (length < 0.625 || length > connInterval * 2d)
+            if (minLength < 0.625 || minLength > connInterval * 2d || maxLength < 0.625 || maxLength > connInterval * 2d)
             {
                 throw new ArgumentException("minLength or maxLength out of bounds (0x01 <= length <= connInterval * 2)");
             }
@@ -1240,7 +1242,8 @@ namespace Ulpbt
             //Convert and round ms conn timeout to 10 ms units
             ushort timeout = (ushort)Math.Round((connTimeout / 10d), 0);
             //Convert and round to 0.625 ms units
-            ushort con_length = (ushort)Math.Round((double)length / 0.625);
+            ushort minCeLength = (ushort)Math.Round(minLength / 0.625);
+            ushort maxCeLength = (ushort)Math.Round(maxLength / 0.625);
 
             btle_cmd_param_le_connection_update_t btle_cmd_param_le_connection_update = new btle_cmd_param_le_connection_update_t();
             btle_cmd_param_le_connection_update.opcode = btle_cmd_opcode_t.BTLE_CMD_OPCODE_LE_CONNECTION_UPDATE;
@@ -1249,8 +1252,8 @@ namespace Ulpbt
             btle_cmd_param_le_connection_update.conn_interval_min = connInt;
             btle_cmd_param_le_connection_update.conn_latency = latency;
             btle_cmd_param_le_connection_update.connection_handle = connectionId;
-            btle_cmd_param_le_connection_update.maximum_ce_length = con_length;
-            btle_cmd_param_le_connection_update.minimum_ce_length = con_length;
+            btle_cmd_param_le_connection_update.maximum_ce_length = maxCeLength;
+            btle_cmd_param_le_connection_update.minimum_ce_length = minCeLength;
             btle_cmd_param_le_connection_update.supervision_timeout = timeout;
 
             HciCmdPacket hciPacket = EncodeCommand(btle_cmd_param_le_connection_update);
@@ -1798,7 +1801,7 @@ namespace Ulpbt
         {
             HciCmdPacket hciPacket = NrfBuildConfigRssi(connectionHandle, rssiMode, skipCount, thresholdDbm);
             driver.WriteCmd(hciPacket.GetPacket());
-            HciCommandCompleteEvent rspCmdCompleteEvent = WaitAndCheckCmdCompleteEvent((btle_cmd_opcode_t)(btle_cmd_opcode_t.BTLE_CMD_OPCODE_READ_RSSI));
+            HciCommandCompleteEvent rspCmdCompleteEvent = WaitAndCheckCmdCompleteEvent(btle_cmd_opcode_t.NRF_CMD_CFG_RSSI);
             return rspCmdCompleteEvent;
         }
 

@@ -134,6 +134,9 @@ namespace Ulpbt
 				case btle_cmd_opcode_t.NRF_CMD_CONFIG_WINDOW_LIMIT:
 					cmd = new NrfConfigWindowLimitCommand(decodedCommand);
 					break;
+				case btle_cmd_opcode_t.NRF_CMD_CFG_RSSI:
+					cmd = new HciCmdPacket(decodedCommand);
+					break;
 				case btle_cmd_opcode_t.NRF_CMD_GET_VERSION_INFO:
 					cmd = new NrfGetVersionInfoCommand(decodedCommand);
 					break;

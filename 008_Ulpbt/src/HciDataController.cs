@@ -574,10 +574,11 @@ namespace Ulpbt
         {
             Debugging.DebugEntry(String.Format("WRITE DATA PACKET:{0}", BitConverter.ToString(dataPacket.GetData())));
 
-            // The in-flight count goes up only after the write has been made.
-            this.driver.WriteData(dataPacket.GetAsPacket());
-
+            // The in-flight count goes up before the write, so a Number of Completed Packets event
+            // that answers at once cannot take it below zero.
             Interlocked.Increment(ref bufferCurrentNumDataPackets);    // update number of packets sent
+
+            this.driver.WriteData(dataPacket.GetAsPacket());
 
             this.IncrementAccNumPacketsSent();
             this.IncrementPacketsSentCounter();

@@ -219,7 +219,10 @@ namespace Ulpbt
         {
             StopProcessQueueThread();
             serialPort.UlpbtSerialDataReceived -= OnSerialDataReceived;
-            serialPort.Close();
+            if (serialPort.IsOpen)
+            {
+                serialPort.Close();
+            }
             IsOpen = false;
             Debugging.Entry("HciH4Driver closed");
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Windows.Forms;
 using hci_coder;
 using System.Threading;
@@ -9,6 +10,12 @@ namespace Ulpbt
     public class HciQueueHandler
     {
         private const int RETRY_COUNT = 10;
+        private const int MAX_PENDING_EVENTS = 32;
+        /// <summary>
+        /// Events in arrival order, kept also while nobody waits, so a reply that comes before
+        /// WaitForEvent is entered is not lost.
+        /// </summary>
+        private ConcurrentQueue<HciEvent> pendingEvents = new ConcurrentQueue<HciEvent>();
         private byte[] currentData;
         private object eventLock = new object();
         private bool isCurrentlyWaiting = false;
@@ -54,37 +61,40 @@ namespace Ulpbt
             _event = null;
             isCurrentlyWaiting = true;
             int retryCount = RETRY_COUNT;
+            // Wrong events queued before the wait count against no retry.
+            int staleCount = pendingEvents.Count;
             while (retryCount > 0 && !eventReceived)
             {
-                Debugging.DebugEntry(string.Format("Waiting for event packet. Timeout is {0}ms",millisecondsTimeout));
-                bool packetReceived = eventTypeMutex.WaitOne(millisecondsTimeout, false);
-                Debugging.DebugEntry(string.Format("Finished waiting for event packet. PacketReceived:{0}", packetReceived));
-                if (!packetReceived || currentHciEvent == null)
+                HciEvent hciEvent;
+                if (!pendingEvents.TryDequeue(out hciEvent))
                 {
-                    eventReceived = false;
-                    _event = null;
-                    break;
+                    Debugging.DebugEntry(string.Format("Waiting for event packet. Timeout is {0}ms",millisecondsTimeout));
+                    bool packetReceived = eventTypeMutex.WaitOne(millisecondsTimeout, false);
+                    Debugging.DebugEntry(string.Format("Finished waiting for event packet. PacketReceived:{0}", packetReceived));
+                    if (!packetReceived)
+                    {
+                        eventReceived = false;
+                        _event = null;
+                        break;
+                    }
+                    continue;
                 }
-                if (currentHciEvent.GetEventId() == eventId)
+                if (hciEvent.GetEventId() == eventId)
                 {
-                    
-                    Monitor.Enter(eventLock);
-                    try
-                    {
-                        _event = currentHciEvent;
-                        currentHciEvent = null;
-                        eventReceived = true;
-                    }
-                    finally
-                    {
-                        Monitor.Exit(eventLock);
-                    }
-                    
+                    _event = hciEvent;
+                    eventReceived = true;
                 }
                 else
                 {
-                    retryCount--;
-                    Debugging.DebugEntry(string.Format("Wrong event code! Got event {0} wanted {1}",currentHciEvent.GetEventId().ToString(),eventId.ToString()));
+                    if (staleCount > 0)
+                    {
+                        staleCount--;
+                    }
+                    else
+                    {
+                        retryCount--;
+                    }
+                    Debugging.DebugEntry(string.Format("Wrong event code! Got event {0} wanted {1}",hciEvent.GetEventId().ToString(),eventId.ToString()));
                     Debugging.DebugEntry(string.Format("Did not get wanted event. Retrycount {0}", retryCount));
                 }
             }
@@ -141,10 +151,6 @@ namespace Ulpbt
                                         HciEvent hciEvent, 
                                         HciDataPacket datapkt)
         {
-            if (!isCurrentlyWaiting)
-            {
-                return;
-            }
             if (!interruptTriggered)
             {
                 return;
@@ -156,9 +162,17 @@ namespace Ulpbt
 
             if (hciEvent!=null)
             {
-                currentHciEvent = hciEvent;
+                pendingEvents.Enqueue(hciEvent);
+                HciEvent dropped;
+                while (pendingEvents.Count > MAX_PENDING_EVENTS && pendingEvents.TryDequeue(out dropped))
+                {
+                }
                 eventTypeMutex.Set();
                 Thread.Sleep(0);
+            }
+            else if (!isCurrentlyWaiting)
+            {
+                return;
             }
             else if (datapkt!=null)
             {

@@ -4,6 +4,7 @@ namespace Ulpbt {
     public class L2cap : IL2cap {
         private L2capAttHandler attHandler;
         private L2capSmpHandler smpHandler;
+        private L2capSignalingHandler signalingHandler;
 
         private ushort connectionId;
         private byte packetBoundaryFlag;
@@ -27,6 +28,18 @@ namespace Ulpbt {
             }
             remove {
                 smpHandler -= value;
+            }
+        }
+
+        /// <summary>
+        /// Raised when an LE signalling packet (e.g. a connection parameter update request) is received.
+        /// </summary>
+        public event L2capSignalingHandler SignalingEvent {
+            add {
+                signalingHandler += value;
+            }
+            remove {
+                signalingHandler -= value;
             }
         }
 
@@ -70,8 +83,10 @@ namespace Ulpbt {
                 if (smpHandler != null) {
                     smpHandler(l2capSdu);
                 }
-            } else {
-                throw new ArgumentException("Unknown sdu type");
+            } else if (l2capSdu is L2capSignalingPacket) {
+                if (signalingHandler != null) {
+                    signalingHandler(l2capSdu);
+                }
             }
         }
     }

@@ -105,6 +105,10 @@ namespace Ulpbt
             addIdentifier(Identifier);
             addLength(Length);
             addDataParameters();
+            // The length counts the parameters after the 4-byte header.
+            Length = (UInt16)(content.Count - 4);
+            content[lengthIndex] = (byte)Length;
+            content[lengthIndex + 1] = (byte)(Length >> 8);
         }
 
         private void parseCommandCode(byte[] packet)
@@ -119,7 +123,7 @@ namespace Ulpbt
 
         private void parseLength(byte[] packet)
         {
-            Length = (byte)packet[lengthIndex];
+            Length = PackUnpack.GetDouble(packet, lengthIndex);
         }
 
         private void parse(byte[] packet)

@@ -67,7 +67,8 @@ namespace Ulpbt {
         }
 
         public void ProcessOpcode(byte opcode) {
-            if (opcode == Opcode) {
+            // A reply that comes after the timer expired finds it stopped already.
+            if (opcode == Opcode && IsRunning) {
                 StopTimer();
             }
         }
