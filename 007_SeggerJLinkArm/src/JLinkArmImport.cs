@@ -149,7 +149,7 @@ namespace Segger.JLinkArm
         public static extern int JLINKARM_ReadMemU32(uint address, uint numItems, uint[] pData, byte[] pStatus);
 
         [DllImport(JLinkArmImport.dllName, CallingConvention = CallingConvention.Cdecl)]
-        public static extern int JLINKARM_WriteMem(uint address, byte[] pData);
+        public static extern int JLINKARM_WriteMem(uint address, uint numBytes, byte[] pData);
 
         [DllImport(JLinkArmImport.dllName, CallingConvention = CallingConvention.Cdecl)]
         public static extern int JLINKARM_WriteU8(uint address, byte data);

@@ -50,9 +50,7 @@ namespace UlpbtUtils
             Stream writeStream;
             try
             {
-                // OpenOrCreate does not truncate, so a longer existing file keeps its extra
-                // trailing bytes.
-                writeStream = File.Open(dllPath, FileMode.OpenOrCreate);
+                writeStream = File.Open(dllPath, FileMode.Create);
             }
             catch (IOException)
             {

@@ -62,6 +62,7 @@ namespace VirtualController
                     world.Hosts.Add(host);
                     Console.WriteLine("{0} {1}", name, host.Port);
                 }
+                JLinkRegistry.Write(world.Hosts.Select(h => h.Port).ToList());
                 Console.WriteLine("ready");
             }
             world.Start();
