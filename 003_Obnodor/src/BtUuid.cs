@@ -94,7 +94,7 @@ namespace Obnodor
         public override string ToString()
         {
             // Prefixed with "0x" to match how addresses are printed elsewhere.
-            return String.Format("0x{0}",_uuid.ToString(Ulpbt.BtUuid.UuidFormat.bit_string));
+            return String.Format("0x{0}",_uuid.ToString(Ulpbt.BtUuid.UuidFormat.Uuid128NoHypens));
         }
     }
 }

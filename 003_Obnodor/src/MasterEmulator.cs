@@ -9,6 +9,7 @@ using System.Threading;
 using Microsoft.Scripting.Hosting;
 using IronPython.Hosting;
 using IronPython.Runtime;
+using List = IronPython.Runtime.PythonList;
 using Obnodor;
 using Ulpbt;
 
@@ -1435,7 +1436,7 @@ namespace Obnodor
             try
             {
                 // A missing "DATA" key yields an empty array rather than an error.
-                data = (IronPython.Runtime.List)attributeEntry["DATA"];
+                data = (IronPython.Runtime.PythonList)attributeEntry["DATA"];
             }
             catch (System.Collections.Generic.KeyNotFoundException)
             {

@@ -138,7 +138,12 @@ namespace UlpbtUtils
                                         string valueInKeyPath = String.Format(@"HKEY_LOCAL_MACHINE\{0}\{1}\{2}\Device Parameters", keyPathUSB, subKey, nestedKey);
                                         debugMessages.Add(String.Format("Contains this prefix: path: {0}", valueInKeyPath));
 
-                                        Object o = Registry.GetValue(valueInKeyPath, "PortName", null);
+                                        // Read through a key closed again, as Mono keeps for good what Registry.GetValue reads.
+                                        Object o;
+                                        using (RegistryKey parameters = rkSubTwo.OpenSubKey(nestedKey + @"\Device Parameters"))
+                                        {
+                                            o = parameters == null ? null : parameters.GetValue("PortName");
+                                        }
 
                                         // The first instance that matches ends the search even
                                         // when it has no PortName, so later matches are never
