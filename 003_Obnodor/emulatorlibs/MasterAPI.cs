@@ -324,6 +324,16 @@ namespace masteremulator
         {
             CheckOpen();
             hci.NrfSetBDAddr(WbDeviceAddress.Parse(address));
+            ReadOwnAddress();
+        }
+
+        /// <summary>
+        /// The HCI driver under the engine: the main window reads advertising reports from it and sends its own
+        /// advertising and connection commands through it.
+        /// </summary>
+        public HciJLinkDriver Driver
+        {
+            get { return GetDriver(); }
         }
 
         private HciJLinkDriver GetDriver()
@@ -345,6 +355,7 @@ namespace masteremulator
             connected = false;
             hci.HciReset();
             hci.HciReadBufferSize();
+            ReadOwnAddress();
             gattResponse.StateChange(GattResponse.State.StateIdle);
         }
 
@@ -647,13 +658,14 @@ namespace masteremulator
             {
                 var newL2cap = new L2cap(connectionHandle, driver, dataController);
                 newL2cap.SignalingEvent += sdu => { if (l2cap == newL2cap) OnSignaling(sdu); };
-                var newAttEngine = new AttEngine(newL2cap, attDb, new SduTimer());
+                var newAttEngine = new AttEngine(newL2cap, GetLocalDb(), new SduTimer());
                 link = Tuple.Create(newL2cap, newAttEngine, new Gatt(newAttEngine));
                 links[connectionHandle] = link;
             }
             l2cap = link.Item1;
             attEngine = link.Item2;
             gatt = link.Item3;
+            StartSecurity(created);
             connected = true;
             Debugging.Entry(string.Format("Connected to 0x{0}", created.GetPeerAddress()));
             Raise(() => { if (ConnectedEvent != null) ConnectedEvent(); });

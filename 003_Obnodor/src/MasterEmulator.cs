@@ -1449,7 +1449,7 @@ namespace Obnodor
         private BtUuid ParseUuid(PythonDictionary attributeEntry)
         {
             BtUuid uuid;
-            // UUID can be 32bit int or byte array, handle up to the correct type
+            // UUID is an int (16 bit) or a long (128 bit), handle up to the correct type
             object uuidObj = attributeEntry["UUID"];
             // Only an exact Int32 takes the short path; any other type, including BigInteger, is
             // formatted as a 128-bit hex string.
@@ -1464,8 +1464,9 @@ namespace Obnodor
             else
             {
                 // long uuid
-                // need hex string representing the bytes, LSB first
+                // need hex string representing the bytes, MSB first; a set top bit gives a leading 0 too many
                 string uuidString = string.Format("{0:X32}", uuidObj);
+                uuidString = uuidString.Substring(uuidString.Length - 32);
                 uuid = new BtUuid(uuidString);
             }
             return uuid;
@@ -1783,13 +1784,10 @@ namespace Obnodor
             }
             else
             {
-                // With no subscriber, the request tag list is echoed back unchanged with
-                // PipeErrorCode.None as the error, so the read completes with the tag bytes as its
-                // data.
-                var returnedData = data;
-                var returnedErrorCode = PipeErrorCode.None;
-                // The error code here is the enum value itself, not the int cast used in the
-                // subscribed branch.
+                // With no subscriber, the request tag is echoed back with PipeErrorCode.None as the
+                // error, so the read completes with the tag bytes as its data.
+                var returnedData = new PythonTuple(data);
+                var returnedErrorCode = (int)PipeErrorCode.None;
                 retVal = new PythonTuple(new object[] { returnedData, returnedErrorCode });
             }
             return retVal;
@@ -1854,13 +1852,6 @@ namespace Obnodor
                 // Any int value is cast to PipeErrorCode, including values the enum does not
                 // define.
                 pipeErrorEventHandler(this, new PipeErrorEventArgs(pipeNumber, (PipeErrorCode)errorType));
-            }
-            else
-            {
-                // Unlike the other callbacks, a pipe error with no subscriber throws, so a
-                // PipeError handler must be attached before pipes are used or the exception
-                // surfaces inside the Python call.
-                throw new ApplicationException("PipeError event occured, but no event handler has been provided.");
             }
         }
 

@@ -43,6 +43,12 @@ namespace Ulpbt
         public ulong Rand { get; set; }
 
         /// <summary>
+        /// The encryption key sizes, in octets, this central accepts: 7 to 16 unless set.
+        /// </summary>
+        public byte MinimumEncryptionKeySize { get; set; }
+        public byte MaximumEncryptionKeySize { get; set; }
+
+        /// <summary>
         /// Why the last pairing failed (sent or received Pairing Failed); null otherwise.
         /// </summary>
         public SmpPairingFailedReason? FailedReason { get; private set; }
@@ -61,6 +67,8 @@ namespace Ulpbt
             this.initiatorAddress = initiatorAddress.GetAddressBytes().Reverse().ToArray();
             this.responderAddress = responderAddress.GetAddressBytes().Reverse().ToArray();
             peerAddress = responderAddress;
+            MinimumEncryptionKeySize = 7;
+            MaximumEncryptionKeySize = 16;
             l2cap.SmpEvent += l2cap_SmpEvent;
         }
 
@@ -110,12 +118,16 @@ namespace Ulpbt
             request.IoCapability = ioCapability;
             request.OobDataPresent = oobPresent ? SmpOobDataPresent.OobAuthDataPresent : SmpOobDataPresent.OobAuthDataNotPresent;
             request.AuthRequirements = (SmpAuthRequirements)((bond ? SmpAuthRequirements.Bonding : 0) | (mitm ? SmpAuthRequirements.MitmNoBonding : 0));
-            request.MaximumEncryptionSize = 16;
+            request.MaximumEncryptionSize = MaximumEncryptionKeySize;
             request.ResponderKeyDistribution = bond ? SmpKeyDistribution.EncKey : 0;
             SmpPairingResponse response = exchange(request) as SmpPairingResponse;
             if (response == null)
             {
                 return false;
+            }
+            if (response.MaximumEncryptionSize < MinimumEncryptionKeySize)
+            {
+                return fail(SmpPairingFailedReason.EncryptionKeySize);
             }
 
             // Temporary key: 0 for Just Works, the passkey, or the OOB key.
@@ -174,7 +186,7 @@ namespace Ulpbt
             // s1: the low halves of Mrand (least significant) and Srand; the STK keeps only the
             // octets of the smaller of the two maximum key sizes.
             byte[] stk = e(tk, mrand.Take(8).Concat(peerRandom.RandomValue.Take(8)).ToArray());
-            for (int i = Math.Min((int)response.MaximumEncryptionSize, 16); i < 16; i++)
+            for (int i = Math.Min(response.MaximumEncryptionSize, request.MaximumEncryptionSize); i < 16; i++)
             {
                 stk[i] = 0;
             }
