@@ -72,9 +72,6 @@ namespace Ulpbt
 			aciDriver.PacketReceivedEvent += HciAciDriver_PacketReceivedEvent;
 			aciDriver.StateChangedEvent += HciAciDriver_StateChangedEvent;
 			aciDriver.ExceptionOccuredEvent += HciAciDriver_ExceptionOccuredEvent;
-			
-			// Register the internal event queue handler
-			HciEvent += hciQueueHandler.OnHciEvent;
 		}
 
 		public override void Open()
@@ -119,9 +116,6 @@ namespace Ulpbt
 			aciDriver.Close();
 			
 			StopProcessQueueThread();
-			
-			// Deregister the internal event queue handler
-			HciEvent -= hciQueueHandler.OnHciEvent;
 			
 			aciDriver.PacketReceivedEvent -= HciAciDriver_PacketReceivedEvent;
 			aciDriver.StateChangedEvent -= HciAciDriver_StateChangedEvent;
