@@ -36,8 +36,8 @@ public class PackUnpackTests
         Assert.Equal(data, PackUnpack.ConvertHexStringToByteArray("00 1a-FF"));
         Assert.Throws<System.FormatException>(() => PackUnpack.ConvertHexStringToByteArray("ABC"));
 
-        byte[] ascii = PackUnpack.ConvertAsciiStringToByteArray("Nordic");
-        Assert.Equal("Nordic", PackUnpack.ConvertByteArrayToAsciiString(ascii));
+        byte[] ascii = PackUnpack.ConvertAsciiStringToByteArray("Ulpbt");
+        Assert.Equal("Ulpbt", PackUnpack.ConvertByteArrayToAsciiString(ascii));
         Assert.Equal("A.B", PackUnpack.ConvertByteArrayToAsciiString(new byte[] { 0x41, 0x07, 0x42 }, true));
     }
 

@@ -87,6 +87,8 @@ namespace Ulpbt {
                 if (signalingHandler != null) {
                     signalingHandler(l2capSdu);
                 }
+            } else {
+                throw new ArgumentException("Unknown sdu type");
             }
         }
     }

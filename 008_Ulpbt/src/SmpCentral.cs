@@ -38,9 +38,9 @@ namespace Ulpbt
         /// The LTK the peer distributed, most significant octet first as Hci.HciStartEncryption
         /// takes it; null until a bonding pairing kept one.
         /// </summary>
-        public byte[] LongTermKey { get; set; }
-        public ushort Ediv { get; set; }
-        public ulong Rand { get; set; }
+        public byte[] LongTermKey { get; private set; }
+        public ushort Ediv { get; private set; }
+        public ulong Rand { get; private set; }
 
         /// <summary>
         /// The encryption key sizes, in octets, this central accepts: 7 to 16 unless set.
