@@ -5,10 +5,8 @@
  * memory of 64 KiB at device address 0xA0 that keeps what is written.
  * Control bytes are the device address byte, then the memory address, most significant byte first.
  * A device address with nobody behind it is not acknowledged. Status codes are the wrapper's FTC_STATUS values.
+ * The entry points FTCSPI.c and FTCJTAG.c have alike are built from ftc_common.h.
  */
-#include <stdint.h>
-#include <string.h>
-
 enum
 {
 	FTC_SUCCESS = 0, FTC_INVALID_HANDLE, FTC_DEVICE_NOT_FOUND, FTC_DEVICE_NOT_OPENED, FTC_IO_ERROR,
@@ -25,31 +23,22 @@ enum
 	FTC_ERROR_MESSAGE_BUFFER_TOO_SMALL, FTC_INVALID_LANGUAGE_CODE, FTC_INVALID_STATUS_CODE
 };
 
-typedef uint32_t DWORD;
-typedef int32_t BOOL;
+#define HANDLE 0x4932u
+#define FTC_ENTRY(name) I2C_##name
+#include "ftc_common.h"
 
 typedef struct { DWORD numPages, bytesPerPage; } PageWriteData;
 
 enum { NO_WRITE_TYPE = 0, BYTE_WRITE_TYPE = 1, PAGE_WRITE_TYPE = 2, BYTE_READ_TYPE = 1, BLOCK_READ_TYPE = 2 };
 enum { STANDARD_MODE = 1, FAST_MODE = 2 };
 
-#define DEVICE_NAME "Dual RS232 A"
-#define LOCATION_ID 0x211u
-#define HANDLE 0x4932u
 #define MEMORY_DEVICE_ADDRESS 0xA0
 #define MAX_CONTROL_BYTES 256u
 #define MAX_DATA_BYTES 65536u
 
-static int isOpen;
-static DWORD clockDivisor;
 static uint8_t memory[0x10000];
 /* The memory's address counter: set by the control bytes, advanced by every byte written or read. */
 static DWORD addressCounter;
-
-static DWORD checkHandle(DWORD handle)
-{
-	return (isOpen && handle == HANDLE) ? FTC_SUCCESS : FTC_INVALID_HANDLE;
-}
 
 /* Addresses the memory with the control bytes; 0 when it acknowledged them. */
 static DWORD addressMemory(const uint8_t *control, DWORD count, BOOL acknowledge)
@@ -65,89 +54,6 @@ static DWORD addressMemory(const uint8_t *control, DWORD count, BOOL acknowledge
 	return FTC_SUCCESS;
 }
 
-DWORD I2C_GetNumDevices(DWORD *numDevices)
-{
-	*numDevices = 1;
-	return FTC_SUCCESS;
-}
-
-DWORD I2C_GetDeviceNameLocID(DWORD index, char *name, DWORD size, DWORD *locationId)
-{
-	if (index != 0)
-		return FTC_INVALID_DEVICE_NAME_INDEX;
-	if (name == NULL)
-		return FTC_NULL_DEVICE_NAME_BUFFER_POINTER;
-	if (size < sizeof(DEVICE_NAME))
-		return FTC_DEVICE_NAME_BUFFER_TOO_SMALL;
-	strcpy(name, DEVICE_NAME);
-	*locationId = LOCATION_ID;
-	return FTC_SUCCESS;
-}
-
-static DWORD openDevice(DWORD *handle)
-{
-	if (isOpen)
-		return FTC_DEVICE_IN_USE;
-	isOpen = 1;
-	*handle = HANDLE;
-	return FTC_SUCCESS;
-}
-
-DWORD I2C_OpenEx(const char *name, DWORD locationId, DWORD *handle)
-{
-	if (name == NULL || name[0] == 0)
-		return FTC_INVALID_DEVICE_NAME;
-	if (strcmp(name, DEVICE_NAME) != 0 || locationId != LOCATION_ID)
-		return FTC_DEVICE_NOT_FOUND;
-	return openDevice(handle);
-}
-
-DWORD I2C_Open(DWORD *handle)
-{
-	return openDevice(handle);
-}
-
-DWORD I2C_Close(DWORD handle)
-{
-	DWORD status = checkHandle(handle);
-	if (status == FTC_SUCCESS)
-		isOpen = 0;
-	return status;
-}
-
-DWORD I2C_InitDevice(DWORD handle, DWORD divisor)
-{
-	DWORD status = checkHandle(handle);
-	if (status != FTC_SUCCESS)
-		return status;
-	if (divisor > 0xFFFF)
-		return FTC_INVALID_CLOCK_DIVISOR;
-	clockDivisor = divisor;
-	return FTC_SUCCESS;
-}
-
-/* The FT2232's 12 MHz MPSSE clock divided by (1 + divisor) * 2. */
-DWORD I2C_GetClock(DWORD divisor, DWORD *frequencyHz)
-{
-	if (divisor > 0xFFFF)
-		return FTC_INVALID_CLOCK_DIVISOR;
-	*frequencyHz = 12000000u / ((1 + divisor) * 2);
-	return FTC_SUCCESS;
-}
-
-DWORD I2C_SetClock(DWORD handle, DWORD divisor, DWORD *frequencyHz)
-{
-	DWORD status = I2C_InitDevice(handle, divisor);
-	if (status != FTC_SUCCESS)
-		return status;
-	return I2C_GetClock(clockDivisor, frequencyHz);
-}
-
-DWORD I2C_SetLoopback(DWORD handle, BOOL loopback)
-{
-	return checkHandle(handle);
-}
-
 DWORD I2C_SetMode(DWORD handle, DWORD mode)
 {
 	DWORD status = checkHandle(handle);
@@ -156,9 +62,8 @@ DWORD I2C_SetMode(DWORD handle, DWORD mode)
 	return (mode == STANDARD_MODE || mode == FAST_MODE) ? FTC_SUCCESS : FTC_INVALID_COMMS_MODE;
 }
 
-DWORD I2C_Write(DWORD handle, const uint8_t *control, DWORD controlBytes, BOOL controlAck, DWORD controlAckTimeout,
-	BOOL stop, DWORD writeType, const uint8_t *data, DWORD dataBytes, BOOL dataAck, DWORD dataAckTimeout,
-	PageWriteData *page)
+/* The checks I2C_Write and I2C_Read make first: the handle and the control bytes. */
+static DWORD checkControl(DWORD handle, const uint8_t *control, DWORD controlBytes)
 {
 	DWORD status = checkHandle(handle);
 	if (status != FTC_SUCCESS)
@@ -167,6 +72,16 @@ DWORD I2C_Write(DWORD handle, const uint8_t *control, DWORD controlBytes, BOOL c
 		return FTC_NULL_CONTROL_DATA_BUFFER_POINTER;
 	if (controlBytes < 1 || controlBytes > MAX_CONTROL_BYTES)
 		return FTC_INVALID_NUMBER_CONTROL_BYTES;
+	return FTC_SUCCESS;
+}
+
+DWORD I2C_Write(DWORD handle, const uint8_t *control, DWORD controlBytes, BOOL controlAck, DWORD controlAckTimeout,
+	BOOL stop, DWORD writeType, const uint8_t *data, DWORD dataBytes, BOOL dataAck, DWORD dataAckTimeout,
+	PageWriteData *page)
+{
+	DWORD status = checkControl(handle, control, controlBytes);
+	if (status != FTC_SUCCESS)
+		return status;
 	if (writeType > PAGE_WRITE_TYPE)
 		return FTC_INVALID_WRITE_TYPE;
 
@@ -200,13 +115,9 @@ DWORD I2C_Write(DWORD handle, const uint8_t *control, DWORD controlBytes, BOOL c
 DWORD I2C_Read(DWORD handle, const uint8_t *control, DWORD controlBytes, BOOL controlAck, DWORD controlAckTimeout,
 	DWORD readType, uint8_t *data, DWORD dataBytes)
 {
-	DWORD status = checkHandle(handle);
+	DWORD status = checkControl(handle, control, controlBytes);
 	if (status != FTC_SUCCESS)
 		return status;
-	if (control == NULL)
-		return FTC_NULL_CONTROL_DATA_BUFFER_POINTER;
-	if (controlBytes < 1 || controlBytes > MAX_CONTROL_BYTES)
-		return FTC_INVALID_NUMBER_CONTROL_BYTES;
 	if (readType != BYTE_READ_TYPE && readType != BLOCK_READ_TYPE)
 		return FTC_INVALID_READ_TYPE;
 	if (data == NULL)
@@ -224,71 +135,20 @@ DWORD I2C_Read(DWORD handle, const uint8_t *control, DWORD controlBytes, BOOL co
 	return FTC_SUCCESS;
 }
 
-#define DLL_VERSION "1.1"
-
-DWORD I2C_GetDllVersion(char *buffer, DWORD size)
-{
-	if (buffer == NULL)
-		return FTC_NULL_DLL_VERSION_BUFFER_POINTER;
-	if (size < sizeof(DLL_VERSION))
-		return FTC_DLL_VERSION_BUFFER_TOO_SMALL;
-	strcpy(buffer, DLL_VERSION);
-	return FTC_SUCCESS;
-}
-
 static const char *messageOf(DWORD code)
 {
 	switch (code)
 	{
-	case FTC_SUCCESS: return "The function was successful.";
-	case FTC_INVALID_HANDLE: return "The handle passed to the function was invalid.";
-	case FTC_DEVICE_NOT_FOUND: return "The device could not be found.";
-	case FTC_DEVICE_NOT_OPENED: return "The device was not opened.";
-	case FTC_IO_ERROR: return "An input/output error occurred.";
-	case FTC_INSUFFICIENT_RESOURCES: return "Insufficient resources are available.";
-	case FTC_INVALID_DEVICE_NAME_INDEX: return "The device name index passed to the function was invalid.";
-	case FTC_NULL_DEVICE_NAME_BUFFER_POINTER: return "The device name buffer pointer passed to the function was NULL.";
-	case FTC_DEVICE_NAME_BUFFER_TOO_SMALL: return "The device name buffer passed to the function was not big enough.";
-	case FTC_INVALID_DEVICE_NAME: return "The device name passed to the function was invalid.";
-	case FTC_INVALID_LOCATION_ID: return "The location ID passed to the function was invalid.";
-	case FTC_DEVICE_IN_USE: return "The device is already in use.";
-	case FTC_INVALID_CLOCK_DIVISOR: return "The clock divisor passed to the function was invalid.";
 	case FTC_NULL_CONTROL_DATA_BUFFER_POINTER: return "The control data buffer pointer passed to the function was NULL.";
 	case FTC_INVALID_NUMBER_CONTROL_BYTES: return "The number of control bytes to write passed to the function was invalid.";
 	case FTC_CONTROL_ACKNOWLEDGE_TIMEOUT: return "The acknowledge for the control byte(s) written timed out.";
-	case FTC_NULL_WRITE_DATA_BUFFER_POINTER: return "The write data buffer pointer passed to the function was NULL.";
 	case FTC_INVALID_NUMBER_DATA_BYTES_WRITE: return "The number of data bytes to send passed to the function was invalid.";
 	case FTC_INVALID_WRITE_TYPE: return "The write type passed to the function was invalid.";
 	case FTC_NUMBER_BYTES_TOO_SMALL_PAGE_WRITE: return "The number of data bytes is too small for the page write.";
 	case FTC_NULL_PAGE_WRITE_BUFFER_POINTER: return "The page write data buffer pointer passed to the function was NULL.";
-	case FTC_NULL_READ_DATA_BUFFER_POINTER: return "The read data buffer pointer passed to the function was NULL.";
 	case FTC_INVALID_NUMBER_DATA_BYTES_READ: return "The number of data bytes to read passed to the function was invalid.";
 	case FTC_INVALID_READ_TYPE: return "The read type passed to the function was invalid.";
 	case FTC_INVALID_COMMS_MODE: return "The communications mode passed to the function was invalid.";
-	case FTC_NULL_DLL_VERSION_BUFFER_POINTER: return "The DLL version buffer pointer passed to the function was NULL.";
-	case FTC_DLL_VERSION_BUFFER_TOO_SMALL: return "The DLL version buffer was not large enough to hold the returned version string.";
-	case FTC_NULL_LANGUAGE_CODE_BUFFER_POINTER: return "The language code buffer pointer passed to the function was NULL.";
-	case FTC_NULL_ERROR_MESSAGE_BUFFER_POINTER: return "The error message buffer pointer passed to the function was NULL.";
-	case FTC_ERROR_MESSAGE_BUFFER_TOO_SMALL: return "The error message buffer was not large enough.";
-	case FTC_INVALID_LANGUAGE_CODE: return "The language code passed to the function was not valid.";
-	case FTC_INVALID_STATUS_CODE: return "The status code passed to the function was invalid.";
-	default: return NULL;
+	default: return commonMessageOf(code);
 	}
-}
-
-DWORD I2C_GetErrorCodeString(const char *language, DWORD code, char *buffer, DWORD size)
-{
-	if (language == NULL)
-		return FTC_NULL_LANGUAGE_CODE_BUFFER_POINTER;
-	if (buffer == NULL)
-		return FTC_NULL_ERROR_MESSAGE_BUFFER_POINTER;
-	if (strcmp(language, "EN") != 0)
-		return FTC_INVALID_LANGUAGE_CODE;
-	const char *message = messageOf(code);
-	if (message == NULL)
-		return FTC_INVALID_STATUS_CODE;
-	if (size < strlen(message) + 1)
-		return FTC_ERROR_MESSAGE_BUFFER_TOO_SMALL;
-	strcpy(buffer, message);
-	return FTC_SUCCESS;
 }

@@ -16,16 +16,9 @@
  *  - HCI packets are relayed as H4 over the pseudo-terminal to the stand-in device; packets it sends back
  *    are queued and raise the interrupt. Pulling reset low restarts the controller with an HCI Reset whose
  *    completion is not passed on. When the device goes away, calls on the open channel give FT_DEVICE_NOT_FOUND.
+ *    The relay is h4_relay.h, shared with acim_pinky.c.
  */
-#include <errno.h>
-#include <fcntl.h>
-#include <poll.h>
-#include <pthread.h>
 #include <stdint.h>
-#include <stdlib.h>
-#include <string.h>
-#include <termios.h>
-#include <unistd.h>
 
 typedef uint32_t DWORD;
 
@@ -46,7 +39,10 @@ enum { FT_OK = 0, FT_INVALID_HANDLE, FT_DEVICE_NOT_FOUND, FT_DEVICE_NOT_OPENED, 
 #define PIN_SINT 0x10
 #define PIN_RESET 0x20
 #define MAILBOX_SIZE 64
-#define QUEUE_SIZE 256
+
+#define SLOT_SIZE MAILBOX_SIZE
+#define POLL_MS 50
+#include "h4_relay.h"
 
 typedef struct
 {
@@ -61,25 +57,15 @@ typedef struct
 } Channel;
 
 static Channel channels[CHANNELS];
-static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 
-/* The radio behind channel A. */
-static int port = -1;
-static pthread_t reader;
-static volatile int readerRun;
-static volatile int deviceGone;
-static uint8_t queue[QUEUE_SIZE][MAILBOX_SIZE];
-static size_t queueLength[QUEUE_SIZE];
-static int queueHead, queueCount;
+/* The radio behind channel A, besides the relay. */
 static uint8_t mailbox[MAILBOX_SIZE];
-static int resetCompletesToDrop;
 static uint8_t transaction[1 + 4 + 255];
 static size_t transactionLength;
 
 static int present(void)
 {
-	const char *path = getenv("ULPBT_DEVICE_PORT");
-	return path != NULL && path[0] != 0;
+	return devicePath() != NULL;
 }
 
 static Channel *channelOf(DWORD handle)
@@ -97,102 +83,16 @@ static DWORD checkHandle(DWORD handle)
 	return (channel == &channels[0] && deviceGone) ? FT_DEVICE_NOT_FOUND : FT_OK;
 }
 
-static void sendH4(uint8_t type, const uint8_t *packet, size_t length)
+/* The radio's interrupt line is read when the host asks for it (readLowPins): nothing to tell it. */
+static void notifyHost(void)
 {
-	uint8_t frame[1 + 4 + 65536];
-	frame[0] = type;
-	memcpy(frame + 1, packet, length);
-	for (size_t done = 0; done < length + 1;)
-	{
-		ssize_t n = write(port, frame + done, length + 1 - done);
-		if (n <= 0)
-			return;
-		done += n;
-	}
-}
-
-/* Takes one packet from the device: type 0x12 event or 0x11 data, then the HCI packet. */
-static void enqueue(uint8_t type, const uint8_t *packet, size_t length)
-{
-	if (type == 0x12 && packet[0] == 0x0E && length >= 5 && packet[3] == 0x03 && packet[4] == 0x0C
-		&& resetCompletesToDrop > 0)
-	{
-		resetCompletesToDrop--;
-		return;
-	}
-	if (queueCount == QUEUE_SIZE || length + 1 > MAILBOX_SIZE)
-		return;   /* a packet the mailbox cannot hold never reaches the host */
-	int slot = (queueHead + queueCount) % QUEUE_SIZE;
-	queue[slot][0] = type;
-	memcpy(queue[slot] + 1, packet, length);
-	queueLength[slot] = length + 1;
-	queueCount++;
-}
-
-static void *readPort(void *unused)
-{
-	uint8_t packet[4 + 65536];
-	size_t have = 0, need = 1;
-	while (readerRun)
-	{
-		struct pollfd p = { port, POLLIN, 0 };
-		int r = poll(&p, 1, 50);
-		if (r == 0 || (r < 0 && errno == EINTR))
-			continue;
-		uint8_t byte;
-		if (r < 0 || read(port, &byte, 1) != 1)
-		{
-			deviceGone = 1;
-			break;
-		}
-		packet[have++] = byte;
-		if (have == 1 && byte != 0x04 && byte != 0x02)
-			have = 0;   /* not a packet the host side takes; skip to the next type byte */
-		else if (packet[0] == 0x04 && have == 3)
-			need = 3 + packet[2];
-		else if (packet[0] == 0x02 && have == 5)
-			need = 5 + (packet[3] | packet[4] << 8);
-		else if (have == 1)
-			need = packet[0] == 0x04 ? 3 : 5;
-		if (have > 1 && have == need)
-		{
-			pthread_mutex_lock(&lock);
-			enqueue(packet[0] == 0x04 ? 0x12 : 0x11, packet + 1, have - 1);
-			pthread_mutex_unlock(&lock);
-			have = 0;
-			need = 1;
-		}
-	}
-	return NULL;
 }
 
 static int openRadio(void)
 {
-	port = open(getenv("ULPBT_DEVICE_PORT"), O_RDWR | O_NOCTTY);
-	if (port < 0)
-		return 0;
-	struct termios t;
-	if (tcgetattr(port, &t) == 0)
-	{
-		cfmakeraw(&t);
-		tcsetattr(port, TCSANOW, &t);
-	}
-	queueHead = queueCount = 0;
 	memset(mailbox, 0, sizeof mailbox);
-	resetCompletesToDrop = 0;
 	transactionLength = 0;
-	deviceGone = 0;
-	readerRun = 1;
-	pthread_create(&reader, NULL, readPort, NULL);
-	return 1;
-}
-
-static void closeRadio(void)
-{
-	readerRun = 0;
-	pthread_join(reader, NULL);
-	close(port);
-	port = -1;
+	return openPort(devicePath());
 }
 
 static DWORD openChannel(int index, DWORD *handle)
@@ -273,7 +173,7 @@ DWORD FT_Close(DWORD handle)
 	if (channel == NULL)
 		return FT_INVALID_HANDLE;
 	if (channel == &channels[0])
-		closeRadio();
+		closePort();
 	return FT_OK;
 }
 
@@ -365,9 +265,7 @@ static void radioEndTransaction(void)
 		if (mailbox[0] == 0 && queueCount > 0)
 		{
 			memset(mailbox, 0, sizeof mailbox);
-			memcpy(mailbox, queue[queueHead], queueLength[queueHead]);
-			queueHead = (queueHead + 1) % QUEUE_SIZE;
-			queueCount--;
+			dequeue(mailbox);
 		}
 	}
 	else if (reg != 0xA5 && length > 0)
@@ -377,12 +275,9 @@ static void radioEndTransaction(void)
 
 static void radioReset(void)
 {
-	static const uint8_t reset[] = { 0x03, 0x0C, 0x00 };
-	queueHead = queueCount = 0;
 	memset(mailbox, 0, sizeof mailbox);
 	transactionLength = 0;
-	resetCompletesToDrop++;
-	sendH4(0x01, reset, sizeof reset);
+	resetController();
 }
 
 static void setLowPins(Channel *channel, uint8_t value, uint8_t direction)
