@@ -189,7 +189,7 @@ public class GuiTests
     }
 
     [Fact]
-    public void MainWindowShowsACommandNothingAnswersInItsLog()
+    public void MainWindowShowsACommandThatFailsInItsLog()
     {
         var main = new MainForm(new CommandlineArgumentParser(new string[0]));
         main.Show();
@@ -199,7 +199,7 @@ public class GuiTests
 
         var log = All<DataGridView>(main).Single(g => g.VirtualMode);
         Pump(() => log.RowCount == 1);
-        Assert.Equal("UpdateChannelMap(137438953471): name 'UpdateChannelMap' is not defined", log[0, 0].Value);
+        Assert.Equal("UpdateChannelMap(137438953471): The master emulator is not open.", log[0, 0].Value);
         Assert.True(main.Visible);
         main.Dispose();
     }

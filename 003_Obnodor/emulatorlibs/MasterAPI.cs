@@ -466,7 +466,7 @@ namespace masteremulator
                     newDevice = info;
                 }
                 info["AddressType"] = (int)report.GetAddressType(0);
-                foreach (AdvPacketData adData in report.GetAdvPacketData(0))
+                foreach (AdvPacketData adData in report.GetAdvPacketData(0) ?? new List<AdvPacketData>())
                 {
                     AddDeviceInfo(info, adData);
                 }

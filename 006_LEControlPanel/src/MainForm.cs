@@ -1,7 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using FlashProg;
 using IronPython.Hosting;
+using IronPython.Runtime;
+using masteremulator;
 using Microsoft.Scripting.Hosting;
 using Ulpbt;
 using UlpbtUtils;
@@ -10,7 +17,9 @@ namespace LEControlPanel
 {
     /// <summary>
     /// The program's main window: discovery, services and log views, and a menu that opens the
-    /// dialogs. The dialogs' script commands run in a Python scope owned by this window.
+    /// dialogs. It drives one MasterAPI: advertising reports come from its HCI driver, the rest
+    /// through GattResponse, all off the UI thread. The dialogs' script commands run in a Python
+    /// scope whose names are the engine's methods.
     /// </summary>
     public class MainForm : Form
     {
@@ -31,8 +40,17 @@ namespace LEControlPanel
         private ScriptEngine engine;
         private ScriptScope scope;
 
+        private readonly MasterAPI api = new MasterAPI();
+        private Hci hci;
+        private frmLEControlOptionsTabs.LEControlPanelOptions options;
+        private IScanViewController scan;
+        private List<WbDeviceAddress> bondedDevices = new List<WbDeviceAddress>();
+        private string openSerial;
+        private readonly bool showAdvertiserControls;
+
         public MainForm(CommandlineArgumentParser parser)
         {
+            showAdvertiserControls = parser.ShowAdvertiserControls;
             InitializeComponent();
 
             // The services and log controllers start Forms timers, so all four are made here on
@@ -44,6 +62,14 @@ namespace LEControlPanel
 
             engine = Python.CreateEngine();
             scope = engine.CreateScope();
+            foreach (MethodInfo method in typeof(MasterAPI).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).Where(m => !m.IsSpecialName))
+            {
+                scope.SetVariable(method.Name, engine.Operations.GetMember<object>(api, method.Name));
+            }
+            hci = new Hci(api.Driver);
+            api.Driver.HciEvent += OnHciEvent;
+            GattResponse.GattResponseEvent += OnGattResponse;
+            GattResponse.PasskeyRequestEvent += OnPasskeyRequest;
 
             // OK calls OptionsHaveChanged without a null check, so it is handled before the form
             // can be shown; the options are applied once here as well.
@@ -96,12 +122,29 @@ namespace LEControlPanel
             // this one only hides.
             miSettings.DropDownItems.Add("UUID bases...", null, (s, e) => uuidBasesForm.Show(this));
             miSettings.DropDownItems.Add("UUID definitions...", null, OnUuidDefinitions);
+            ToolStripMenuItem miDevice = new ToolStripMenuItem("Device");
+            miDevice.DropDownItems.Add("Open...", null, OnOpen);
+            miDevice.DropDownItems.Add("Close", null, (s, e) => Run(() => { api.Close(); openSerial = null; }));
+            ToolStripMenuItem miDiscovery = new ToolStripMenuItem("Discovery");
+            miDiscovery.DropDownItems.Add("Start", null, OnStartDiscovery);
+            miDiscovery.DropDownItems.Add("Stop", null, (s, e) => Run(() => api.StopDeviceDiscovery()));
             ToolStripMenuItem miConnection = new ToolStripMenuItem("Connection");
+            miConnection.DropDownItems.Add("Connect", null, OnConnect);
+            miConnection.DropDownItems.Add("Disconnect", null, (s, e) => Run(() => api.Disconnect()));
+            miConnection.DropDownItems.Add("Discover services", null, (s, e) => { services.ClearNodes(); Run(() => api.DiscoverServices()); });
+            miConnection.DropDownItems.Add("Bond", null, OnBond);
             miConnection.DropDownItems.Add("Update channel map...", null, OnChannelMap);
             miConnection.DropDownItems.Add("Update connection parameters...", null, OnConnectionUpdate);
             ToolStripMenuItem miTools = new ToolStripMenuItem("Tools");
             miTools.DropDownItems.Add("Flash programming...", null, OnFlashProgramming);
-            msMain.Items.AddRange(new ToolStripItem[] { miSettings, miConnection, miTools });
+            msMain.Items.AddRange(new ToolStripItem[] { miSettings, miDevice, miDiscovery, miConnection, miTools });
+            if (showAdvertiserControls)
+            {
+                ToolStripMenuItem miAdvertising = new ToolStripMenuItem("Advertising");
+                miAdvertising.DropDownItems.Add("Start", null, OnStartAdvertising);
+                miAdvertising.DropDownItems.Add("Stop", null, (s, e) => Run(() => hci.HciWriteAdvertiseMode(false)));
+                msMain.Items.Add(miAdvertising);
+            }
             msMain.Renderer = new MenuRenderer();
 
             Controls.Add(scMain);
@@ -114,14 +157,271 @@ namespace LEControlPanel
         }
 
         /// <summary>
-        /// Shows the discovery view the options name and sets the log level.
+        /// Shows the discovery view the options name and sets the engine's log level; the other
+        /// options are read where they are used.
         /// </summary>
         private void ApplyOptions()
         {
-            frmLEControlOptionsTabs.LEControlPanelOptions options = optionsForm.LEOptions;
+            options = optionsForm.LEOptions;
             tvDiscovery.Visible = options.DiscoveryViewType == DiscoveryViewType.TreeView;
             dgDiscovery.Visible = options.DiscoveryViewType == DiscoveryViewType.TableView;
+            scan = options.DiscoveryViewType == DiscoveryViewType.TreeView ? (IScanViewController)scanTree : scanGrid;
             Debugging.LogLevel = options.LogLevel;
+            api.SetLogLevel((int)options.LogLevel);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            GattResponse.GattResponseEvent -= OnGattResponse;
+            GattResponse.PasskeyRequestEvent -= OnPasskeyRequest;
+            api.Driver.HciEvent -= OnHciEvent;
+            api.Close();
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Runs an engine call on a pool thread, one at a time, so that the window keeps answering
+        /// while it waits (a connection, the peer's database). A failure is shown in the log.
+        /// </summary>
+        private void Run(Action action)
+        {
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                try
+                {
+                    lock (api)
+                    {
+                        action();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Post(() => log.AddToGridView(ex.Message));
+                }
+            });
+        }
+
+        private void Post(Action action)
+        {
+            if (IsHandleCreated && !IsDisposed)
+            {
+                BeginInvoke(action);
+            }
+        }
+
+        /// <summary>
+        /// A small modal prompt: a drop-down list of the items, or a text box when there are none.
+        /// </summary>
+        /// <returns>The chosen item or the typed text; null on Cancel.</returns>
+        private object Prompt(string title, object[] items)
+        {
+            using (Form prompt = new Form() { Text = title, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, ClientSize = new System.Drawing.Size(320, 70), MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            {
+                ComboBox list = new ComboBox() { DropDownStyle = ComboBoxStyle.DropDownList, Bounds = new System.Drawing.Rectangle(10, 10, 300, 24) };
+                TextBox text = new TextBox() { Bounds = list.Bounds };
+                Button ok = new Button() { Text = "OK", DialogResult = DialogResult.OK, Bounds = new System.Drawing.Rectangle(150, 40, 75, 24) };
+                Button cancel = new Button() { Text = "Cancel", DialogResult = DialogResult.Cancel, Bounds = new System.Drawing.Rectangle(235, 40, 75, 24) };
+                list.Items.AddRange(items ?? new object[0]);
+                if (list.Items.Count > 0)
+                {
+                    list.SelectedIndex = 0;
+                }
+                prompt.Controls.AddRange(new Control[] { items == null ? (Control)text : list, ok, cancel });
+                prompt.AcceptButton = ok;
+                prompt.CancelButton = cancel;
+                if (prompt.ShowDialog(this) != DialogResult.OK)
+                {
+                    return null;
+                }
+                return items == null ? text.Text : list.SelectedItem;
+            }
+        }
+
+        /// <summary>
+        /// Opens a device from a list at the options' baud rate: KnownPorts lists the J-Link
+        /// devices, AllPorts every serial port; the engine opens a J-Link device by its serial
+        /// number.
+        /// </summary>
+        private void OnOpen(object sender, EventArgs e)
+        {
+            List<HciDevice> devices = api.Driver.GetDevices();
+            object[] items = options.SerialPortFilter == SerialPortFilterEnum.KnownPorts ? devices.ToArray() : HciH4Driver.GetAvailableComPorts().ToArray();
+            object item = Prompt("Open device", items);
+            if (item == null)
+            {
+                return;
+            }
+            HciDevice device = item as HciDevice ?? devices.Find(d => d.Identifier == (string)item);
+            if (device == null)
+            {
+                MessageBox.Show(this, string.Format("No J-Link device on {0}.", item), Text);
+                return;
+            }
+            Run(() =>
+            {
+                api.SetSerialPortBaudRate(options.Baudrate);
+                api.Open(device.Description);
+                openSerial = device.Description;
+            });
+        }
+
+        private void OnStartDiscovery(object sender, EventArgs e)
+        {
+            scan.Clear();
+            PythonDictionary scanParameters = new PythonDictionary();
+            scanParameters["scanType"] = (int)(options.ScanType ? hci_coder.btle_scan_types_t.BTLE_SCAN_TYPE_ACTIVE : hci_coder.btle_scan_types_t.BTLE_SCAN_TYPE_PASSIVE);
+            scanParameters["scanInterval"] = options.ScanInterval;
+            scanParameters["scanWindow"] = options.ScanWindow;
+            Run(() => api.StartDeviceDiscovery(scanParameters));
+        }
+
+        /// <summary>
+        /// Connects to the device selected in the discovery view with the options' connection
+        /// parameters and own address type; the engine takes up the link when it comes.
+        /// </summary>
+        private void OnConnect(object sender, EventArgs e)
+        {
+            WbDeviceAddress address;
+            string addressType, advType, bonded;
+            scan.GetSelectedDevice(out address, out addressType, out advType, out bonded);
+            if (address == null)
+            {
+                MessageBox.Show(this, "Select a device in the discovery view.", Text);
+                return;
+            }
+            frmLEControlOptionsTabs.LEControlPanelOptions o = options;
+            Run(() =>
+            {
+                api.StopDeviceDiscovery();
+                SetOwnAddress(o);
+                hci.HciCreateLLConnection((ushort)(o.ConnectionScanInterval / 0.625), (ushort)(o.ConnectionScanWindow / 0.625), 0,
+                    (byte)(addressType == "Random" ? 1 : 0), address, o.OwnAddressType,
+                    (ushort)(o.ConnectionInterval / 1.25), (ushort)(o.ConnectionInterval / 1.25), (ushort)o.ConnectionSlaveLatency,
+                    (ushort)(o.ConnectionSupervisionTimeout / 10), 0, 0, 0);
+                if (!SpinWait.SpinUntil(api.IsConnected, 5000))
+                {
+                    hci.HciStopLLConnectionCreation();
+                    throw new TimeoutException(string.Format("No connection to {0}.", address));
+                }
+            });
+        }
+
+        /// <summary>
+        /// A random own address is the options' private address.
+        /// </summary>
+        private void SetOwnAddress(frmLEControlOptionsTabs.LEControlPanelOptions o)
+        {
+            if (o.OwnAddressType == (byte)hci_coder.btle_address_type_t.RANDOM)
+            {
+                hci.HciSetPrivateDeviceAddress(WbDeviceAddress.CreateAddress(o.OwnPrivateAddress));
+            }
+        }
+
+        /// <summary>
+        /// Bonds with the options' IO capabilities and OOB setting; MITM protection is asked for
+        /// unless neither gives it.
+        /// </summary>
+        private void OnBond(object sender, EventArgs e)
+        {
+            PythonDictionary securityParameters = new PythonDictionary();
+            securityParameters["IO"] = (int)options.IoCapabilities;
+            securityParameters["OOB"] = options.OobKeyPresent ? 1 : 0;
+            securityParameters["MITM"] = options.OobKeyPresent || options.IoCapabilities != IoCapabilitiesEnum.NoInputNoOutput ? 1 : 0;
+            securityParameters["BondingFlags"] = 1;
+            securityParameters["minEncKeySize"] = 7;
+            securityParameters["maxEncKeySize"] = 16;
+            Run(() => api.Bond(securityParameters));
+        }
+
+        /// <summary>
+        /// Advertises with the options' advertising and own address values.
+        /// </summary>
+        private void OnStartAdvertising(object sender, EventArgs e)
+        {
+            frmLEControlOptionsTabs.LEControlPanelOptions o = options;
+            Run(() =>
+            {
+                SetOwnAddress(o);
+                hci.HciSetAdvertiseParameters((int)o.AdvertisingInterval, o.AdvertisingType, o.OwnAddressType, null, 0, o.AdvertisingChannels, 0);
+                hci.HciWriteAdvertiseMode(true);
+            });
+        }
+
+        /// <summary>
+        /// Asks the user for the passkey on the UI thread; -1 when none is given.
+        /// </summary>
+        private int OnPasskeyRequest()
+        {
+            return (int)Invoke(new Func<int>(() =>
+            {
+                int passkey;
+                return int.TryParse(Prompt("Passkey", null) as string, out passkey) ? passkey : -1;
+            }));
+        }
+
+        private void OnHciEvent(object sender, bool interruptTriggered, byte[] packet, HciEvent hciEvent, HciDataPacket dataPacket)
+        {
+            HciAdvPacketReportEvent report = hciEvent as HciAdvPacketReportEvent;
+            if (report != null)
+            {
+                Post(() => scan.AddAdvertisingReport(report, bondedDevices));
+            }
+        }
+
+        private void OnGattResponse(object data, GattResponse.ResponseCategory category)
+        {
+            Post(() =>
+            {
+                switch (category)
+                {
+                    case GattResponse.ResponseCategory.LogMessage:
+                        log.AddToGridView((string)data);
+                        break;
+                    case GattResponse.ResponseCategory.ServiceDiscoveryResponse:
+                        GattUtils.TreeViewProcessGattServices((List<GattServiceGroup>)data, tvServices);
+                        break;
+                    case GattResponse.ResponseCategory.AttributeUpdateNotification:
+                        services.UpdateAttributeNode(((GattAttribute)data).Handle.ToString(), (GattAttribute)data);
+                        break;
+                    case GattResponse.ResponseCategory.BondingCompleteResponse:
+                        bondedDevices.Add((WbDeviceAddress)data);
+                        scan.MarkBondedDevices(bondedDevices);
+                        break;
+                    case GattResponse.ResponseCategory.BondedDevicesResponse:
+                        bondedDevices = (List<WbDeviceAddress>)data;
+                        scan.MarkBondedDevices(bondedDevices);
+                        break;
+                    case GattResponse.ResponseCategory.ConnectionUpdateRequest:
+                        OnPeerConnectionUpdate((Tuple<int, double, double, int, int>)data);
+                        break;
+                }
+            });
+        }
+
+        /// <summary>
+        /// A peer's request: the connection update dialog filled from it, or the automatic answer.
+        /// </summary>
+        private void OnPeerConnectionUpdate(Tuple<int, double, double, int, int> request)
+        {
+            using (frmConnectionUpdateDialog connectionUpdate = new frmConnectionUpdateDialog())
+            {
+                connectionUpdate.Mode = frmConnectionUpdateDialog.ConnectionUpdateMode.RequestedByPeer;
+                connectionUpdate.Identifier = request.Item1;
+                connectionUpdate.ConnectionIntervalMinMs = request.Item2;
+                connectionUpdate.ConnectionIntervalMaxMs = request.Item3;
+                connectionUpdate.ConnectionIntervalMs = request.Item2;
+                connectionUpdate.Latency = request.Item4;
+                connectionUpdate.SupervisionTimeoutMs = request.Item5;
+                connectionUpdate.RequestingScriptCommand += OnScriptCommand;
+                if (options.AutoConnectionUpdateResponse)
+                {
+                    connectionUpdate.SendAutoAcceptUpdate(options.AutoConnectonInterval);
+                }
+                else
+                {
+                    connectionUpdate.ShowDialog(this);
+                }
+            }
         }
 
         private void OnUuidDefinitions(object sender, EventArgs e)
@@ -152,7 +452,7 @@ namespace LEControlPanel
 
         private void OnFlashProgramming(object sender, EventArgs e)
         {
-            using (frmFlashProg flashProg = new frmFlashProg())
+            using (frmFlashProg flashProg = new frmFlashProg() { ProgrammingAppPath = Path.Combine(Application.StartupPath, "FlashProgrammer.exe"), DeviceSerial = openSerial })
             {
                 flashProg.ShowDialog(this);
             }

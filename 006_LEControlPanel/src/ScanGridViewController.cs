@@ -162,7 +162,6 @@ public class ScanGridViewController : IScanViewController
     {
         foreach (DataRow row in discoveryDataSet.Tables[0].Rows)
         {
-            // Rows are parsed with CreateAddress while GetSelectedDevice uses CreateAddressBigEnd.
             var address = WbDeviceAddress.CreateAddress((string)row[ColAddress]);
             if (searchBondedDevicesList(address, listOfBondedDevices)) 
                 row[Bonded] = true.ToString();
@@ -183,7 +182,7 @@ public class ScanGridViewController : IScanViewController
         {
             // Only SelectedRows[0] is read, so a row must be selected when the grid has rows.
             var textAddress = (string)_dataGridView.SelectedRows[0].Cells[ColAddress].Value;
-            address = WbDeviceAddress.CreateAddressBigEnd(textAddress);
+            address = WbDeviceAddress.CreateAddress(textAddress);
             addressType = (string)_dataGridView.SelectedRows[0].Cells[ColAddrType].Value;
             advType = (string)_dataGridView.SelectedRows[0].Cells[ColEventType].Value;
             isDeviceBonded = (string)_dataGridView.SelectedRows[0].Cells[Bonded].Value;

@@ -472,10 +472,8 @@ namespace LEControlPanel
             var rootNode = GetRootNode(selectedNode);
             
             var rootAddress = rootNode.Name;
-            // The root Name came from the address's ToString, which is assumed to give big-endian
-            // text for CreateAddressBigEnd. The Address child's Tag is read through CreateAddress
-            // instead.
-            address = WbDeviceAddress.CreateAddressBigEnd(rootAddress);
+            // The root Name came from the address's ToString, which CreateAddress reads back.
+            address = WbDeviceAddress.CreateAddress(rootAddress);
             // The advertising type Tag stays null until a non-scan-response report is seen, so
             // advType may be null.
             addressType = (string)rootNode.Nodes[TreeViewIndex.AddressType.ToString()].Tag;

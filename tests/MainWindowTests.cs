@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using LEControlPanel;
+using Ulpbt;
+using Xunit;
+
+/// <summary>
+/// The main window's jobs through its own menu items, dialogs and prompts, with its engine on host "central" of
+/// the stand-in device (the J-Link probe 681000001) and the peripherals of stubs/device/peripherals.txt.
+/// </summary>
+public class MainWindowTests : IDisposable
+{
+    const string Sensor = "C00000000001", Lock = "00005E0053F1";
+    readonly VirtualDevice device = new VirtualDevice("central", "peer");
+    MainForm main;
+
+    public void Dispose()
+    {
+        if (main != null) main.Dispose();
+        device.Dispose();
+    }
+
+    static IEnumerable<T> All<T>(Control root) where T : Control
+    {
+        foreach (Control c in root.Controls)
+        {
+            if (c is T) yield return (T)c;
+            foreach (T inner in All<T>(c)) yield return inner;
+        }
+    }
+
+    static T Find<T>(Control root, string name) where T : Control
+    {
+        return (T)root.Controls.Find(name, true)[0];
+    }
+
+    static void Pump(Func<bool> done)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!done())
+        {
+            Assert.True(watch.ElapsedMilliseconds < 10000, "timed out");
+            Application.DoEvents();
+            Thread.Sleep(10);
+        }
+    }
+
+    /// <summary>Runs action while a UI timer hands each modal form it opens to handle; returns the forms' types.</summary>
+    static List<string> Do(Action action, Action<Form> handle)
+    {
+        var seen = new List<Form>();
+        var timer = new System.Windows.Forms.Timer { Interval = 100 };
+        timer.Tick += (s, e) =>
+        {
+            Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && !seen.Contains(f));
+            if (top == null) return;
+            seen.Add(top);
+            handle(top);
+        };
+        timer.Start();
+        try { action(); } finally { timer.Dispose(); }
+        return seen.Select(f => f.GetType().Name).ToList();
+    }
+
+    void Click(string menu, string item)
+    {
+        main.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(m => m.Text == menu).DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
+    }
+
+    void Options(Action<Form> change)
+    {
+        Do(() => Click("Settings", "Options..."), f => { change(f); Find<Button>(f, "btnOptionsOk").PerformClick(); });
+    }
+
+    /// <summary>Pumps until the device prints a line starting so.</summary>
+    void Expect(string start)
+    {
+        Pump(() => device.WaitFor(start, 0) != null);
+    }
+
+    IEnumerable<string> Log()
+    {
+        DataGridView log = All<DataGridView>(main).Single(g => g.VirtualMode);
+        return Enumerable.Range(0, log.RowCount).Select(i => (string)log[0, i].Value).ToList();
+    }
+
+    TreeView Tree(string view)
+    {
+        return All<TreeView>(main).Single(t => t.Parent.Text == view);
+    }
+
+    TreeNode Device(string address)
+    {
+        TreeNode node = null;
+        Pump(() => (node = Tree("Discovery").Nodes[address]) != null);
+        return node;
+    }
+
+    /// <summary>Starts the window and opens the probe from the device list.</summary>
+    void Open(params string[] args)
+    {
+        main = new MainForm(new CommandlineArgumentParser(args));
+        main.Show();
+        Do(() => Click("Device", "Open..."), f =>
+        {
+            ComboBox list = All<ComboBox>(f).Single();
+            list.SelectedItem = list.Items.Cast<HciDevice>().Single(d => d.Description == "681000001");
+            f.AcceptButton.PerformClick();
+        });
+        Pump(() => Log().Any(l => l.Contains("Master emulator 681000001 opened")));
+    }
+
+    /// <summary>Opens, discovers, selects the device in the tree and connects.</summary>
+    TreeNode Connect(string address)
+    {
+        Open();
+        Click("Discovery", "Start");
+        TreeNode node = Device(address);
+        node.TreeView.SelectedNode = node.Nodes[0];
+        Click("Connection", "Connect");
+        return node;
+    }
+
+    void Passkey(string passkey, string result)
+    {
+        Do(() => { Click("Connection", "Bond"); Expect("Lock " + result); }, f =>
+        {
+            All<TextBox>(f).Single().Text = passkey;
+            f.AcceptButton.PerformClick();
+        });
+    }
+
+    [Fact]
+    public void OpensDiscoversConnectsInEitherViewAtTheLogLevelAndRefusesNoSelection()
+    {
+        Open();
+        Click("Discovery", "Start");
+        List<string> refused = Do(() => Click("Connection", "Connect"), f => f.Close());
+        Assert.Equal(new[] { "MessageBoxForm" }, refused);
+
+        TreeNode sensor = Device(Sensor);
+        Pump(() => sensor.Nodes.Cast<TreeNode>().Any(n => n.Text == "Scan Response Data"));
+        Assert.Equal("Sensor (C00000000001) -45dBm", sensor.Text);
+        sensor.TreeView.SelectedNode = sensor.Nodes[0];
+        Click("Connection", "Connect");
+        Expect("Sensor connected");
+        Click("Connection", "Disconnect");
+        Expect("Sensor disconnected");
+
+        Options(f => { Find<RadioButton>(f, "rbOptionsTableView").Checked = true; Find<RadioButton>(f, "rbVerbosityMedium").Checked = true; });
+        Click("Discovery", "Start");
+        DataGridView grid = All<DataGridView>(main).Single(g => !g.VirtualMode);
+        DataGridViewRow row = null;
+        Pump(() => (row = grid.Rows.Cast<DataGridViewRow>().FirstOrDefault(r => (string)r.Cells["Address"].Value == Lock)) != null);
+        grid.ClearSelection();
+        row.Selected = true;
+        Click("Connection", "Connect");
+        Expect("Lock connected");
+        Click("Device", "Close");
+        Expect("Lock disconnected");
+        Pump(() => Log().Any(l => l.Contains("HciH4Driver closed")));
+        Assert.Contains(Log(), l => l.Contains("Connected to 0x00005E0053F1"));
+        Assert.DoesNotContain(Log().SkipWhile(l => !l.Contains("Connected to 0x00005E0053F1")), l => l.Contains("Serial port read"));
+    }
+
+    [Fact]
+    public void DiscoveredServicesShowAsATreeAndANotificationUpdatesItsNode()
+    {
+        Connect(Sensor);
+        Expect("Sensor connected");
+        Click("Connection", "Discover services");
+        TreeView services = Tree("Services");
+        Pump(() => services.Nodes.Count == 3);
+        Assert.Contains("0x1800", services.Nodes[0].Text);
+
+        // No window action subscribes; the engine's remote pipe does, as MasterEmulator's users do.
+        object api = typeof(MainForm).GetField("api", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+        Func<string, object[], object> call = (name, args) => api.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(api, args);
+        call("SetupAddService", new object[] { new BtUuid("3E5D00018F2C4B7A9A1E0C5A1B2C3D4E"), 1, -1 });
+        call("SetupAddCharacteristicDefinition", new object[] { new BtUuid("3E5D00038F2C4B7A9A1E0C5A1B2C3D4E"), 20, new byte[0] });
+        call("SetupAssignPipe", new object[] { 2 });
+        Assert.True((bool)call("DiscoverPipes", new object[0]));
+        call("OpenRemotePipe", new object[] { 1 });
+
+        device.Send("notify Sensor 3E5D0003-8F2C-4B7A-9A1E-0C5A1B2C3D4E 5AA5");
+        Func<TreeNodeCollection, IEnumerable<TreeNode>> flat = null;
+        flat = nodes => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(flat(n.Nodes)));
+        Pump(() => flat(services.Nodes).Any(n => n.Text.Contains("5A-A5")));
+    }
+
+    [Fact]
+    public void BondAsksForThePasskeyFailsOnAWrongOneAndMarksTheBondedDevice()
+    {
+        TreeNode lockNode = Connect(Lock);
+        Expect("Lock connected");
+        Passkey("111111", "pairing failed");
+        // Bond is refused until the engine has ended the failed pairing.
+        Pump(() => Log().Any(l => l.Contains("Pairing failed")));
+        Thread.Sleep(200);
+        Assert.Equal("Bonded: False", lockNode.Nodes["Bonded"].Text);
+        Passkey("123456", "paired");
+        Pump(() => lockNode.Nodes["Bonded"].Text == "Bonded: True");
+    }
+
+    [Fact]
+    public void DialogCommandsRunAgainstTheEngineAndAPeersRequestIsAnsweredOrShown()
+    {
+        Connect(Sensor);
+        Expect("Sensor connected");
+        Do(() => Click("Connection", "Update channel map..."), f => { Find<TextBox>(f, "tbChannelMap").Text = "1FFFFFFFFC"; Find<Button>(f, "btnUpdate").PerformClick(); });
+        Pump(() => Log().Any(l => l.Contains("ChannelMap: 0xFC-FF-FF-FF-1F")));
+        Do(() => Click("Connection", "Update connection parameters..."), f =>
+        {
+            var dialog = (frmConnectionUpdateDialog)f;
+            dialog.ConnectionIntervalMs = 50;
+            dialog.SupervisionTimeoutMs = 1000;
+            Find<Button>(f, "btnUpdate").PerformClick();
+        });
+        Expect("Sensor updated 40 0 100");
+
+        device.Send("connparam Sensor 24 40 0 300");
+        Expect("Sensor connparam accepted");
+        Expect("Sensor updated 24 0 300");
+
+        Options(f => Find<CheckBox>(f, "cbOptionsAutoResponse").Checked = false);
+        device.Send("connparam Sensor 24 40 2 400");
+        var shown = new List<double>();
+        Do(() => Expect("Sensor connparam rejected"), f =>
+        {
+            var dialog = (frmConnectionUpdateDialog)f;
+            shown.AddRange(new double[] { dialog.ConnectionIntervalMinMs, dialog.ConnectionIntervalMaxMs, dialog.Latency, dialog.SupervisionTimeoutMs });
+            Find<Button>(f, "btnReject").PerformClick();
+        });
+        Assert.Equal(new double[] { 30, 50, 2, 4000 }, shown);
+    }
+
+    [Fact]
+    public void AdvertisingWithTheSwitchIsSeenByAnotherHost()
+    {
+        Open("--advertiser");
+        var scanner = new HciH4Driver(new UlpbtSerialPort { BaudRate = 1000000 });
+        var seen = new List<string>();
+        scanner.HciEvent += (s, i, p, e, d) => { var r = e as HciAdvPacketReportEvent; if (r != null) lock (seen) seen.Add(r.GetDeviceAddress(0).ToString()); };
+        scanner.Open(device.Port("peer"));
+        try
+        {
+            var hci = new Hci(scanner);
+            hci.HciReset();
+            hci.HciSetScanParameters(false, 0, 50, 50, 0);
+            hci.HciWriteScanMode(true);
+            Click("Advertising", "Start");
+            Func<bool> advertiser = () => { lock (seen) return seen.Any(a => a.StartsWith("00005E0053") && a != Lock); };
+            Pump(advertiser);
+            Click("Advertising", "Stop");
+            Thread.Sleep(500);
+            lock (seen) seen.Clear();
+            Thread.Sleep(500);
+            Assert.False(advertiser());
+        }
+        finally
+        {
+            scanner.Close();
+        }
+    }
+}
