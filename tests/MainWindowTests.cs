@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using LEControlPanel;
@@ -178,15 +177,9 @@ public class MainWindowTests : IDisposable
         Pump(() => services.Nodes.Count == 3);
         Assert.Contains("0x1800", services.Nodes[0].Text);
 
-        // No window action subscribes; the engine's remote pipe does, as MasterEmulator's users do.
-        object api = typeof(MainForm).GetField("api", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
-        Func<string, object[], object> call = (name, args) => api.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(api, args);
-        call("SetupAddService", new object[] { new BtUuid("3E5D00018F2C4B7A9A1E0C5A1B2C3D4E"), 1, -1 });
-        call("SetupAddCharacteristicDefinition", new object[] { new BtUuid("3E5D00038F2C4B7A9A1E0C5A1B2C3D4E"), 20, new byte[0] });
-        call("SetupAssignPipe", new object[] { 2 });
-        Assert.True((bool)call("DiscoverPipes", new object[0]));
-        call("OpenRemotePipe", new object[] { 1 });
-
+        services.SelectedNode = services.Nodes.Find("10", true)[0];
+        Click("Connection", "Enable notifications");
+        Expect("Sensor wrote 000C 0100");
         device.Send("notify Sensor 3E5D0003-8F2C-4B7A-9A1E-0C5A1B2C3D4E 5AA5");
         Func<TreeNodeCollection, IEnumerable<TreeNode>> flat = null;
         flat = nodes => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(flat(n.Nodes)));

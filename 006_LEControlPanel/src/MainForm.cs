@@ -45,6 +45,7 @@ namespace LEControlPanel
         private frmLEControlOptionsTabs.LEControlPanelOptions options;
         private IScanViewController scan;
         private List<WbDeviceAddress> bondedDevices = new List<WbDeviceAddress>();
+        private List<GattServiceGroup> discoveredServices = new List<GattServiceGroup>();
         private string openSerial;
         private readonly bool showAdvertiserControls;
 
@@ -132,6 +133,7 @@ namespace LEControlPanel
             miConnection.DropDownItems.Add("Connect", null, OnConnect);
             miConnection.DropDownItems.Add("Disconnect", null, (s, e) => Run(() => api.Disconnect()));
             miConnection.DropDownItems.Add("Discover services", null, (s, e) => { services.ClearNodes(); Run(() => api.DiscoverServices()); });
+            miConnection.DropDownItems.Add("Enable notifications", null, OnEnableNotifications);
             miConnection.DropDownItems.Add("Bond", null, OnBond);
             miConnection.DropDownItems.Add("Update channel map...", null, OnChannelMap);
             miConnection.DropDownItems.Add("Update connection parameters...", null, OnConnectionUpdate);
@@ -318,6 +320,30 @@ namespace LEControlPanel
         }
 
         /// <summary>
+        /// Opens a remote pipe (store 1, type Rx 2) to the characteristic selected in the services view, which
+        /// writes its CCCD, so that its notifications update the view.
+        /// </summary>
+        private void OnEnableNotifications(object sender, EventArgs e)
+        {
+            string key = tvServices.SelectedNode == null ? null : tvServices.SelectedNode.Name;
+            GattServiceGroup service = discoveredServices.FirstOrDefault(s => s.GetCharacteristicGroups().Any(c => c.Handle.ToString() == key));
+            if (service == null)
+            {
+                MessageBox.Show(this, "Select a characteristic in the services view.", Text);
+                return;
+            }
+            GattCharacteristicGroup characteristic = service.GetCharacteristicGroups().First(c => c.Handle.ToString() == key);
+            Run(() =>
+            {
+                api.SetupAddService(service.ServiceGroupUuid, 1);
+                api.SetupAddCharacteristicDefinition(characteristic.CharacteristicUuid, 20, new byte[0]);
+                int pipe = api.SetupAssignPipe(2);
+                api.DiscoverPipes();
+                api.OpenRemotePipe(pipe);
+            });
+        }
+
+        /// <summary>
         /// Bonds with the options' IO capabilities and OOB setting; MITM protection is asked for
         /// unless neither gives it.
         /// </summary>
@@ -378,7 +404,8 @@ namespace LEControlPanel
                         log.AddToGridView((string)data);
                         break;
                     case GattResponse.ResponseCategory.ServiceDiscoveryResponse:
-                        GattUtils.TreeViewProcessGattServices((List<GattServiceGroup>)data, tvServices);
+                        discoveredServices = (List<GattServiceGroup>)data;
+                        GattUtils.TreeViewProcessGattServices(discoveredServices, tvServices);
                         break;
                     case GattResponse.ResponseCategory.AttributeUpdateNotification:
                         services.UpdateAttributeNode(((GattAttribute)data).Handle.ToString(), (GattAttribute)data);
