@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using hci_coder;
@@ -43,6 +44,31 @@ public sealed class VirtualDevice : IDisposable
                 }
             }
         }) { IsBackground = true }.Start();
+    }
+
+    /// <summary>The head of a data file: the peripheral Sensor and its GAP service; callers add the rest.</summary>
+    internal const string SensorHead = @"
+peripheral Sensor
+address C0:00:00:00:00:01 random
+adv 02 01 06
+io 3
+service 1800
+char 2A00 read ""A device name longer than one ATT read""
+";
+
+    /// <summary>Starts the device with the host "central" and the peripherals of <paramref name="data"/> (a data file's text).</summary>
+    internal static VirtualDevice Central(string data)
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, data);
+        try
+        {
+            return new VirtualDevice("--data", file, "central");
+        }
+        finally
+        {
+            File.Delete(file);
+        }
     }
 
     public string Port(string host)

@@ -16,12 +16,12 @@ using Xunit;
 /// </summary>
 public class GuiTests
 {
-    static T Find<T>(Control root, string name) where T : Control
+    internal static T Find<T>(Control root, string name) where T : Control
     {
         return (T)root.Controls.Find(name, true)[0];
     }
 
-    static IEnumerable<T> All<T>(Control root) where T : Control
+    internal static IEnumerable<T> All<T>(Control root) where T : Control
     {
         foreach (Control c in root.Controls)
         {
@@ -30,33 +30,34 @@ public class GuiTests
         }
     }
 
-    static void Pump(Func<bool> done)
+    internal static void Pump(Func<bool> done)
     {
         var watch = Stopwatch.StartNew();
-        while (!done() && watch.ElapsedMilliseconds < 10000)
+        while (!done())
         {
+            Assert.True(watch.ElapsedMilliseconds < 10000, "timed out");
             Application.DoEvents();
             Thread.Sleep(10);
         }
     }
 
     /// <summary>
-    /// Runs action while a UI timer works the dialog loops it opens; returns the types of the forms handled.
+    /// Runs action while a UI timer hands each modal form it opens to handle once; returns the types of the forms handled.
     /// </summary>
-    static List<string> WithDialogs(Action action, Action<Form> handle)
+    internal static List<string> WithDialogs(Action action, Action<Form> handle)
     {
-        var seen = new List<string>();
+        var seen = new List<Form>();
         var timer = new System.Windows.Forms.Timer { Interval = 100 };
         timer.Tick += (s, e) =>
         {
-            Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+            Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && !seen.Contains(f));
             if (top == null) return;
-            seen.Add(top.GetType().Name);
+            seen.Add(top);
             handle(top);
         };
         timer.Start();
         try { action(); } finally { timer.Dispose(); }
-        return seen;
+        return seen.Select(f => f.GetType().Name).ToList();
     }
 
     static void Click(Control control)

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -23,41 +22,6 @@ public class JLinkTests
     const uint DeviceSerial = 681000001;
     const string GoodHex = ":020000040000FA\n:10100000000102030405060708090A0B0C0D0E0F68\n:0510100048454C4C4F67\n:00000001FF\n";
     const string BadChecksumHex = ":020000040000FA\n:10100000000102030405060708090A0B0C0D0E0F69\n:00000001FF\n";
-
-    /// <summary>
-    /// Starts the stand-in device with one host and returns it with the host's port.
-    /// </summary>
-    static Process StartDevice(out string port)
-    {
-        var info = new ProcessStartInfo("mono", "VirtualController.exe central")
-        {
-            WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-            UseShellExecute = false,
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true
-        };
-        Process device = Process.Start(info);
-        port = null;
-        for (string line = device.StandardOutput.ReadLine(); line != null && line != "ready"; line = device.StandardOutput.ReadLine())
-        {
-            if (line.StartsWith("central "))
-            {
-                port = line.Substring("central ".Length);
-            }
-        }
-        Assert.NotNull(port);
-        return device;
-    }
-
-    static void Stop(Process device)
-    {
-        device.StandardInput.WriteLine("quit");
-        device.StandardInput.Close();
-        if (!device.WaitForExit(3000))
-        {
-            device.Kill();
-        }
-    }
 
     static string WriteHex(string name, string text)
     {
@@ -192,9 +156,9 @@ public class JLinkTests
     [Fact]
     public void HciJLinkDriverFindsTheDevicesPortResetsItAndSpeaksHci()
     {
-        Process device = StartDevice(out string port);
-        try
+        using (var device = new VirtualDevice("central"))
         {
+            string port = device.Port("central");
             var driver = new HciJLinkDriver(new UlpbtSerialPort());
             HciDevice probe = driver.GetDevices().Single();
             Assert.Equal(port, probe.Identifier);
@@ -215,17 +179,12 @@ public class JLinkTests
                 driver.Close();
             }
         }
-        finally
-        {
-            Stop(device);
-        }
     }
 
     [Fact]
     public void NrfjprogWrapperErasesAndProgramsTheDeviceAndRefusesABadChecksum()
     {
-        Process device = StartDevice(out string port);
-        try
+        using (new VirtualDevice("central"))
         {
             new HciJLinkDriver(new UlpbtSerialPort());
             NrfjprogWrapper nrfjprog = NrfjprogWrapper.GetInstance();
@@ -251,17 +210,12 @@ public class JLinkTests
                 nrfjprog.CloseNrfjprogDll();
             }
         }
-        finally
-        {
-            Stop(device);
-        }
     }
 
     [Fact]
     public void FlashProgDialogProgramsAHexFileWithTheProgrammerProgram()
     {
-        Process device = StartDevice(out string port);
-        try
+        using (new VirtualDevice("central"))
         {
             Assert.Contains("Programming completed.", RunFlashProg(WriteHex("flash-good.hex", GoodHex)));
             byte[] image = File.ReadAllBytes(Path.Combine(Bus, DeviceSerial + ".img"));
@@ -270,10 +224,6 @@ public class JLinkTests
             string failed = RunFlashProg(WriteHex("flash-broken.hex", BadChecksumHex));
             Assert.Contains("Programming failed.", failed);
             Assert.DoesNotContain("Programming completed.", failed);
-        }
-        finally
-        {
-            Stop(device);
         }
     }
 

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using LEControlPanel;
 using Ulpbt;
 using Xunit;
+using static GuiTests;
 
 /// <summary>
 /// The main window's jobs through its own menu items, dialogs and prompts, with its engine on host "central" of
@@ -24,48 +25,6 @@ public class MainWindowTests : IDisposable
         device.Dispose();
     }
 
-    static IEnumerable<T> All<T>(Control root) where T : Control
-    {
-        foreach (Control c in root.Controls)
-        {
-            if (c is T) yield return (T)c;
-            foreach (T inner in All<T>(c)) yield return inner;
-        }
-    }
-
-    static T Find<T>(Control root, string name) where T : Control
-    {
-        return (T)root.Controls.Find(name, true)[0];
-    }
-
-    static void Pump(Func<bool> done)
-    {
-        var watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            Assert.True(watch.ElapsedMilliseconds < 10000, "timed out");
-            Application.DoEvents();
-            Thread.Sleep(10);
-        }
-    }
-
-    /// <summary>Runs action while a UI timer hands each modal form it opens to handle; returns the forms' types.</summary>
-    static List<string> Do(Action action, Action<Form> handle)
-    {
-        var seen = new List<Form>();
-        var timer = new System.Windows.Forms.Timer { Interval = 100 };
-        timer.Tick += (s, e) =>
-        {
-            Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && !seen.Contains(f));
-            if (top == null) return;
-            seen.Add(top);
-            handle(top);
-        };
-        timer.Start();
-        try { action(); } finally { timer.Dispose(); }
-        return seen.Select(f => f.GetType().Name).ToList();
-    }
-
     void Click(string menu, string item)
     {
         main.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(m => m.Text == menu).DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
@@ -73,7 +32,7 @@ public class MainWindowTests : IDisposable
 
     void Options(Action<Form> change)
     {
-        Do(() => Click("Settings", "Options..."), f => { change(f); Find<Button>(f, "btnOptionsOk").PerformClick(); });
+        WithDialogs(() => Click("Settings", "Options..."), f => { change(f); Find<Button>(f, "btnOptionsOk").PerformClick(); });
     }
 
     /// <summary>Pumps until the device prints a line starting so.</summary>
@@ -105,7 +64,7 @@ public class MainWindowTests : IDisposable
     {
         main = new MainForm(new CommandlineArgumentParser(args));
         main.Show();
-        Do(() => Click("Device", "Open..."), f =>
+        WithDialogs(() => Click("Device", "Open..."), f =>
         {
             ComboBox list = All<ComboBox>(f).Single();
             list.SelectedItem = list.Items.Cast<HciDevice>().Single(d => d.Description == "681000001");
@@ -127,7 +86,7 @@ public class MainWindowTests : IDisposable
 
     void Passkey(string passkey, string result)
     {
-        Do(() => { Click("Connection", "Bond"); Expect("Lock " + result); }, f =>
+        WithDialogs(() => { Click("Connection", "Bond"); Expect("Lock " + result); }, f =>
         {
             All<TextBox>(f).Single().Text = passkey;
             f.AcceptButton.PerformClick();
@@ -139,7 +98,7 @@ public class MainWindowTests : IDisposable
     {
         Open();
         Click("Discovery", "Start");
-        List<string> refused = Do(() => Click("Connection", "Connect"), f => f.Close());
+        List<string> refused = WithDialogs(() => Click("Connection", "Connect"), f => f.Close());
         Assert.Equal(new[] { "MessageBoxForm" }, refused);
 
         TreeNode sensor = Device(Sensor);
@@ -205,9 +164,9 @@ public class MainWindowTests : IDisposable
     {
         Connect(Sensor);
         Expect("Sensor connected");
-        Do(() => Click("Connection", "Update channel map..."), f => { Find<TextBox>(f, "tbChannelMap").Text = "1FFFFFFFFC"; Find<Button>(f, "btnUpdate").PerformClick(); });
+        WithDialogs(() => Click("Connection", "Update channel map..."), f => { Find<TextBox>(f, "tbChannelMap").Text = "1FFFFFFFFC"; Find<Button>(f, "btnUpdate").PerformClick(); });
         Pump(() => Log().Any(l => l.Contains("ChannelMap: 0xFC-FF-FF-FF-1F")));
-        Do(() => Click("Connection", "Update connection parameters..."), f =>
+        WithDialogs(() => Click("Connection", "Update connection parameters..."), f =>
         {
             var dialog = (frmConnectionUpdateDialog)f;
             dialog.ConnectionIntervalMs = 50;
@@ -223,7 +182,7 @@ public class MainWindowTests : IDisposable
         Options(f => Find<CheckBox>(f, "cbOptionsAutoResponse").Checked = false);
         device.Send("connparam Sensor 24 40 2 400");
         var shown = new List<double>();
-        Do(() => Expect("Sensor connparam rejected"), f =>
+        WithDialogs(() => Expect("Sensor connparam rejected"), f =>
         {
             var dialog = (frmConnectionUpdateDialog)f;
             shown.AddRange(new double[] { dialog.ConnectionIntervalMinMs, dialog.ConnectionIntervalMaxMs, dialog.Latency, dialog.SupervisionTimeoutMs });

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using Obnodor;
 using Xunit;
+using static MasterEmulatorTests;
 
 /// <summary>
 /// MasterEmulator's local services, pipes and data, through the IronPython binding of its engine, against a
@@ -14,61 +12,32 @@ using Xunit;
 /// </summary>
 public class MasterEmulatorPipeTests : IDisposable
 {
-    const string Peripherals = @"
-peripheral Sensor
-address C0:00:00:00:00:01 random
-adv 02 01 06
-io 3
-service 1800
-char 2A00 read ""A device name longer than one ATT read""
-service F3A10001-5C2E-4D8B-9E77-1A2B3C4D5E6F
+    const string Peripherals = VirtualDevice.SensorHead + @"service F3A10001-5C2E-4D8B-9E77-1A2B3C4D5E6F
 char F3A10002-5C2E-4D8B-9E77-1A2B3C4D5E6F read,write,writenoresp ""hello""
 char F3A10003-5C2E-4D8B-9E77-1A2B3C4D5E6F notify 00
 ";
     const string Custom = "F3A1{0}-5C2E-4D8B-9E77-1A2B3C4D5E6F";
     static readonly BtDeviceAddress Sensor = new BtDeviceAddress("C00000000001", BtDeviceAddressType.Random);
-    readonly string data = Path.GetTempFileName();
-    readonly VirtualDevice device;
+    readonly VirtualDevice device = VirtualDevice.Central(Peripherals);
     readonly MasterEmulator emulator = new MasterEmulator();
     readonly List<PipeErrorEventArgs> errors = new List<PipeErrorEventArgs>();
     readonly List<PipeDataEventArgs> received = new List<PipeDataEventArgs>();
 
     public MasterEmulatorPipeTests()
     {
-        File.WriteAllText(data, Peripherals);
-        device = new VirtualDevice("--data", data, "central");
         emulator.PipeError += (sender, e) => errors.Add(e);
         emulator.DataReceived += (sender, e) => received.Add(e);
     }
 
     public void Dispose()
     {
-        try
-        {
-            emulator.Close();
-        }
-        finally
-        {
-            device.Dispose();
-            File.Delete(data);
-        }
+        Close(emulator, device);
     }
 
     void OpenAndConnect()
     {
-        emulator.Open("681000001");
+        emulator.Open(Serial);
         Assert.True(emulator.Connect(Sensor));
-    }
-
-    void RunUntil(Func<bool> condition)
-    {
-        var stopwatch = Stopwatch.StartNew();
-        while (!condition())
-        {
-            Assert.True(stopwatch.ElapsedMilliseconds < 5000, "timed out");
-            emulator.Run();
-            Thread.Sleep(1);
-        }
     }
 
     static byte[] Ascii(string s)
@@ -131,7 +100,7 @@ char F3A10003-5C2E-4D8B-9E77-1A2B3C4D5E6F notify 00
         emulator.OpenRemotePipe(rx);
         Assert.NotNull(device.WaitFor("Sensor wrote 0009 0100"));
         device.Send("notify Sensor " + string.Format(Custom, "0003") + " 2A");
-        RunUntil(() => received.Count == 1);
+        RunUntil(emulator, () => received.Count == 1);
         Assert.Equal(rx, received[0].PipeNumber);
         Assert.Equal(new byte[] { 0x2A }, received[0].PipeData);
 
@@ -143,7 +112,7 @@ char F3A10003-5C2E-4D8B-9E77-1A2B3C4D5E6F notify 00
         Assert.Equal(Ascii("A device name longer than one ATT read"), emulator.RequestLongData(name));
         Assert.Empty(emulator.RequestLongData(request));
         Assert.False(emulator.SendData(99, Ascii("x")));
-        RunUntil(() => errors.Count == 3);
+        RunUntil(emulator, () => errors.Count == 3);
         Assert.Equal(new[] { missing, request, 99 }, errors.Select(e => e.PipeNumber));
         Assert.Equal(new[] { PipeErrorCode.AttributeNotFound, PipeErrorCode.AttributeNotLong, PipeErrorCode.InvalidHandle }, errors.Select(e => e.ErrorCode).ToArray());
     }
@@ -173,12 +142,12 @@ char F3A10003-5C2E-4D8B-9E77-1A2B3C4D5E6F notify 00
         Assert.Equal(new byte[] { 0x64 }, requested[0]);
 
         device.Send("write Sensor 2A06 02");
-        RunUntil(() => received.Count == 1);
+        RunUntil(emulator, () => received.Count == 1);
         Assert.Equal(alert, received[0].PipeNumber);
         emulator.SendDataAck(alert);
         Assert.Equal("Sensor write 2A06 ok", device.WaitFor("Sensor write 2A06"));
         device.Send("write Sensor 2A06 03");
-        RunUntil(() => received.Count == 2);
+        RunUntil(emulator, () => received.Count == 2);
         emulator.SendDataNack(alert, 0x80);
         Assert.Equal("Sensor write 2A06 error 0x80", device.WaitFor("Sensor write 2A06"));
     }

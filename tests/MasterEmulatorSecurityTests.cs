@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.Threading;
 using Obnodor;
 using Ulpbt;
 using Xunit;
+using static MasterEmulatorTests;
 
 /// <summary>
 /// MasterEmulator's security and bonding through its engine against the stand-in device's peripherals: Sensor
@@ -12,7 +11,6 @@ using Xunit;
 /// </summary>
 public class MasterEmulatorSecurityTests : IDisposable
 {
-    const string Serial = "681000001";
     readonly VirtualDevice device = new VirtualDevice("central");
     MasterEmulator emulator = new MasterEmulator();
 
@@ -23,32 +21,14 @@ public class MasterEmulatorSecurityTests : IDisposable
 
     public void Dispose()
     {
-        try
-        {
-            emulator.Close();
-        }
-        finally
-        {
-            device.Dispose();
-        }
-    }
-
-    void RunUntil(Func<bool> condition)
-    {
-        var stopwatch = Stopwatch.StartNew();
-        while (!condition())
-        {
-            Assert.True(stopwatch.ElapsedMilliseconds < 5000, "timed out");
-            emulator.Run();
-            Thread.Sleep(1);
-        }
+        Close(emulator, device);
     }
 
     /// <summary>Bonds and pulses Run until the pairing ends; true if the link is then encrypted.</summary>
     bool Bond(SecurityParameters parameters)
     {
         Assert.True(emulator.Bond(parameters));
-        RunUntil(() => !emulator.IsEncryptionOngoing);
+        RunUntil(emulator, () => !emulator.IsEncryptionOngoing);
         return emulator.IsLinkEncrypted;
     }
 
@@ -113,7 +93,7 @@ public class MasterEmulatorSecurityTests : IDisposable
         };
         Assert.True(emulator.Connect(new BtDeviceAddress("00005E0053F1", BtDeviceAddressType.Public)));
         device.Send("security Lock");
-        RunUntil(() => requests.Count == 1);
+        RunUntil(emulator, () => requests.Count == 1);
         Assert.True(requests[0].IsBondingRequested && requests[0].IsMitmRequested);
 
         var keyboard = new SecurityParameters { IoCapabilities = IoCapabilitiesEnum.KeyboardOnly };
@@ -141,9 +121,9 @@ public class MasterEmulatorSecurityTests : IDisposable
 
         Assert.True(emulator.Connect(keypad));
         Assert.True(emulator.Bond(new SecurityParameters { IoCapabilities = IoCapabilitiesEnum.DisplayOnly }));
-        RunUntil(() => displayed >= 0);
+        RunUntil(emulator, () => displayed >= 0);
         device.Send("passkey Keypad " + displayed);
-        RunUntil(() => !emulator.IsEncryptionOngoing);
+        RunUntil(emulator, () => !emulator.IsEncryptionOngoing);
         Assert.True(emulator.IsLinkEncrypted);
         Assert.NotNull(device.WaitFor("Keypad paired"));
     }

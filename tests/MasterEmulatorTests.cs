@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
@@ -15,30 +14,20 @@ using Xunit;
 /// </summary>
 public class MasterEmulatorTests : IDisposable
 {
-    const string Serial = "681000001";
+    internal const string Serial = "681000001";
     static readonly BtDeviceAddress Sensor = new BtDeviceAddress("C00000000001", BtDeviceAddressType.Random);
-    readonly Process device;
-    readonly BlockingCollection<string> deviceLines = new BlockingCollection<string>();
+    readonly VirtualDevice device = new VirtualDevice("central");
     readonly MasterEmulator emulator = new MasterEmulator();
 
-    public MasterEmulatorTests()
+    public void Dispose()
     {
-        device = Process.Start(new ProcessStartInfo("mono", "VirtualController.exe central")
-        {
-            WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-            UseShellExecute = false,
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true
-        });
-        string line;
-        while ((line = device.StandardOutput.ReadLine()) != "ready")
-        {
-            Assert.NotNull(line);
-        }
-        new Thread(() => { for (string output; (output = device.StandardOutput.ReadLine()) != null;) deviceLines.Add(output); }) { IsBackground = true }.Start();
+        Close(emulator, device);
     }
 
-    public void Dispose()
+    /// <summary>
+    /// Closes the emulator, then ends the device.
+    /// </summary>
+    internal static void Close(MasterEmulator emulator, VirtualDevice device)
     {
         try
         {
@@ -46,18 +35,14 @@ public class MasterEmulatorTests : IDisposable
         }
         finally
         {
-            device.StandardInput.WriteLine("quit");
-            if (!device.WaitForExit(3000))
-            {
-                device.Kill();
-            }
+            device.Dispose();
         }
     }
 
     /// <summary>
     /// Pulses Run, as a user's thread does, until the condition holds.
     /// </summary>
-    void RunUntil(Func<bool> condition)
+    internal static void RunUntil(MasterEmulator emulator, Func<bool> condition)
     {
         var stopwatch = Stopwatch.StartNew();
         while (!condition())
@@ -70,11 +55,7 @@ public class MasterEmulatorTests : IDisposable
 
     void ExpectDeviceLine(string expected)
     {
-        string line;
-        while (deviceLines.TryTake(out line, 5000) && line != expected)
-        {
-        }
-        Assert.Equal(expected, line);
+        Assert.Equal(expected, device.WaitFor(expected));
     }
 
     [Fact]
@@ -109,7 +90,7 @@ public class MasterEmulatorTests : IDisposable
         Assert.Equal(BtDeviceAddressType.Public, lockDevice.DeviceAddress.AddressType);
         Assert.Equal("Lock", lockDevice.DeviceInfo[DeviceInfoType.LocalName]);
         Assert.False(emulator.IsDeviceDiscoveryOngoing);
-        RunUntil(() => events.Count == devices.Count);
+        RunUntil(emulator, () => events.Count == devices.Count);
     }
 
     [Fact]
@@ -126,7 +107,7 @@ public class MasterEmulatorTests : IDisposable
 
         Assert.True(emulator.Connect(Sensor));
         ExpectDeviceLine("Sensor connected");
-        RunUntil(() => connected == 1);
+        RunUntil(emulator, () => connected == 1);
         Assert.True(emulator.IsConnected);
         var parameters = new BtConnectionParameters { ConnectionIntervalMs = 50, SupervisionTimeoutMs = 4000 };
         Assert.True(emulator.UpdateConnectionParameters(parameters));
@@ -137,11 +118,11 @@ public class MasterEmulatorTests : IDisposable
 
         Assert.True(emulator.Disconnect());
         ExpectDeviceLine("Sensor disconnected 0x16");
-        RunUntil(() => reasons.Count == 1);
+        RunUntil(emulator, () => reasons.Count == 1);
         Assert.Equal(DisconnectReason.ConnectionTerminatedByLocalHost, reasons[0]);
         Assert.False(emulator.IsConnected);
         Assert.False(emulator.Disconnect());
-        RunUntil(() => log.Any(line => line.Contains("Connected to 0xC00000000001")));
+        RunUntil(emulator, () => log.Any(line => line.Contains("Connected to 0xC00000000001")));
 
         string logFile = emulator.GetLogFilePath();
         emulator.Close();
@@ -156,8 +137,8 @@ public class MasterEmulatorTests : IDisposable
         emulator.Open(Serial);
         Assert.True(emulator.Connect(Sensor));
 
-        device.StandardInput.WriteLine("connparam Sensor 24 40 0 400");
-        RunUntil(() => requests.Count == 1);
+        device.Send("connparam Sensor 24 40 0 400");
+        RunUntil(emulator, () => requests.Count == 1);
         Assert.Equal(30.0, requests[0].ConnectionIntervalMinMs);
         Assert.Equal(50.0, requests[0].ConnectionIntervalMaxMs);
         Assert.Equal(0, requests[0].SlaveLatency);

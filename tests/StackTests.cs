@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -14,14 +13,7 @@ using Xunit;
 /// </summary>
 public class StackTests
 {
-    const string Peripherals = @"
-peripheral Sensor
-address C0:00:00:00:00:01 random
-adv 02 01 06
-io 3
-service 1800
-char 2A00 read ""A device name longer than one ATT read""
-service 3E5D0001-8F2C-4B7A-9A1E-0C5A1B2C3D4E
+    const string Peripherals = VirtualDevice.SensorHead + @"service 3E5D0001-8F2C-4B7A-9A1E-0C5A1B2C3D4E
 char 3E5D0002-8F2C-4B7A-9A1E-0C5A1B2C3D4E read,write ""hello""
 char 3E5D0003-8F2C-4B7A-9A1E-0C5A1B2C3D4E notify 00
 char 3E5D0004-8F2C-4B7A-9A1E-0C5A1B2C3D4E read,write,enc 00
@@ -48,15 +40,12 @@ char 2A00 read ""Lock""
         public AttEngine Att;
         public Gatt Gatt;
         public WbDeviceAddress Own;
-        string data;
 
         public Link()
         {
             GattUuid.AddUuid("PrimaryService", new BtUuid(0x2800));
             GattUuid.AddUuid("CharacteristicDeclaration", new BtUuid(0x2803));
-            data = Path.GetTempFileName();
-            File.WriteAllText(data, Peripherals);
-            Device = new VirtualDevice("--data", data, "central");
+            Device = VirtualDevice.Central(Peripherals);
             try
             {
                 Driver = new HciH4Driver(new UlpbtSerialPort(Device.Port("central"), 1000000));
@@ -88,7 +77,6 @@ char 2A00 read ""Lock""
         {
             Driver.Close();
             Device.Dispose();
-            File.Delete(data);
         }
     }
 
