@@ -154,7 +154,7 @@ namespace masteremulator
 
         private void ReadOwnAddress()
         {
-            ownAddress = WbDeviceAddress.CreateAddressLtlEnd(((HciReadBdAddrEvent)hci.HciReadPublicDeviceAddress()).BdAddress, 0);
+            ownAddress = ((HciReadBdAddrEvent)hci.HciReadPublicDeviceAddress()).GetPublicDeviceAddress();
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using IronPython.Runtime;
 using Ulpbt;
@@ -307,8 +308,8 @@ namespace masteremulator
             try
             {
                 CheckOpen();
-                var addressEvent = (HciReadBdAddrEvent)hci.HciReadPublicDeviceAddress();
-                return addressEvent.GetPublicDeviceAddress().ToString();
+                ReadOwnAddress();
+                return ownAddress.ToString();
             }
             catch (Exception e)
             {
@@ -607,13 +608,8 @@ namespace masteremulator
         public bool UpdateChannelMap(long channelMap)
         {
             CheckOpen();
-            // Most significant byte first, as Hci takes it.
-            var map = new byte[5];
-            for (int i = 0; i < map.Length; i++)
-            {
-                map[map.Length - 1 - i] = (byte)(channelMap >> (8 * i));
-            }
-            hci.HciSetHostChannelClassification(map);
+            // The low five bytes, most significant first, as Hci takes them.
+            hci.HciSetHostChannelClassification(PackUnpack.GetByteArray((ulong)channelMap).Take(5).Reverse().ToArray());
             return true;
         }
 

@@ -326,17 +326,19 @@ namespace LEControlPanel
         private void OnEnableNotifications(object sender, EventArgs e)
         {
             string key = tvServices.SelectedNode == null ? null : tvServices.SelectedNode.Name;
-            GattServiceGroup service = discoveredServices.FirstOrDefault(s => s.GetCharacteristicGroups().Any(c => c.Handle.ToString() == key));
-            if (service == null)
+            var selected = (from s in discoveredServices
+                            from c in s.GetCharacteristicGroups()
+                            where c.Handle.ToString() == key
+                            select new { Service = s, Characteristic = c }).FirstOrDefault();
+            if (selected == null)
             {
                 MessageBox.Show(this, "Select a characteristic in the services view.", Text);
                 return;
             }
-            GattCharacteristicGroup characteristic = service.GetCharacteristicGroups().First(c => c.Handle.ToString() == key);
             Run(() =>
             {
-                api.SetupAddService(service.ServiceGroupUuid, 1);
-                api.SetupAddCharacteristicDefinition(characteristic.CharacteristicUuid, 20, new byte[0]);
+                api.SetupAddService(selected.Service.ServiceGroupUuid, 1);
+                api.SetupAddCharacteristicDefinition(selected.Characteristic.CharacteristicUuid, 20, new byte[0]);
                 int pipe = api.SetupAssignPipe(2);
                 api.DiscoverPipes();
                 api.OpenRemotePipe(pipe);

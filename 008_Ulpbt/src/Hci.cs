@@ -980,8 +980,8 @@ namespace Ulpbt
                                                            ushort maxLength)
         {
             HciCmdPacket hciPacket = HciBuildHciCreateLLConnection(scanInterval, scanWindow, whiteList, addressTypePeer, peerAddress, addressTypeOwn, connIntervalMin, connIntervalMax, connLatency, connTimeout, encrypted, minLength, maxLength);
-            // The scan interval is in 0.625 ms units; the default timeout comes back afterwards.
-            SetTimeout((int)(scanInterval * 0.625));
+            // The wait lasts one scan interval; the default timeout comes back afterwards.
+            SetTimeout((int)UlpbtUtils.PackUnpack.ConvertScanIntervalToMs(scanInterval));
             try
             {
                 driver.WriteCmd(hciPacket.GetPacket());

@@ -17,32 +17,11 @@ namespace Ulpbt
         /// </summary>
         private ConcurrentQueue<HciEvent> pendingEvents = new ConcurrentQueue<HciEvent>();
         private byte[] currentData;
-        private object eventLock = new object();
         private bool isCurrentlyWaiting = false;
-        private HciEvent _currentHciEvent=null;
         HciDataPacket currentDataPacket;
         AutoResetEvent packetTypeMutex = new AutoResetEvent(false);
         AutoResetEvent eventTypeMutex = new AutoResetEvent(false);
         AutoResetEvent dataPacketMutex = new AutoResetEvent(false);
-
-        private HciEvent currentHciEvent
-        {
-            get
-            {
-                return _currentHciEvent;
-            }
-            set
-            {
-                Monitor.Enter(eventLock);
-                try {
-                    _currentHciEvent = value;
-                }
-                finally
-                {
-                    Monitor.Exit(eventLock);
-                }
-            }
-        }
 
         public HciQueueHandler()
         {

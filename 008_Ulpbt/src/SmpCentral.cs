@@ -88,17 +88,6 @@ namespace Ulpbt
         }
 
         /// <summary>
-        /// Pairs with the IO capabilities from GattResponse's IoCapabilitiesRequest (none given:
-        /// NoInputNoOutput) and the OOB presence from its OobKeyPresent.
-        /// </summary>
-        public bool Pair(bool mitm, bool bond)
-        {
-            int ioCapability = gattResponse.IoCapabilitiesRequest();
-            return Pair(ioCapability < 0 ? SmpIoCapability.NoInputNoOutput : (SmpIoCapability)ioCapability,
-                gattResponse.OobKeyPresent(), mitm, bond);
-        }
-
-        /// <summary>
         /// Runs the pairing to its end. True once the link is encrypted with the STK and the keys
         /// the peer distributes are kept (bonding then reported by BondingCompleteResponse); false
         /// on Pairing Failed from either side (see FailedReason) or when an answer does not come.

@@ -496,7 +496,7 @@ namespace VirtualController
             c.Interval = interval;
             c.Latency = latency;
             c.Timeout = timeout;
-            foreach (Host x in new[] { c.M, c.S }.Where(x => x != null))
+            foreach (Host x in c.Hosts)
             {
                 x.LeMeta(0x03, new Buf().U8(0).U16(c.Handle(x)).U16(interval).U16(latency).U16(timeout).A);
             }

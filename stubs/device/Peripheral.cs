@@ -283,6 +283,12 @@ namespace VirtualController
             Attribute at = Db.FirstOrDefault(a => a.Handle == handle);
             byte[] type = Sub(q, 5, q.Length);
             List<Attribute> ofType = range.Where(a => Same(a.Type, type)).ToList();
+            byte[] refused;
+            // A request of the wrong length, else one the attribute at handle does not allow; null when it is served.
+            byte[] Refused(bool wellFormed, bool write)
+            {
+                return wellFormed ? Denied(op, at, handle, write) : Err(op, 0, 0x04);
+            }
             switch (op)
             {
                 case 0x02: // Exchange MTU
@@ -315,7 +321,7 @@ namespace VirtualController
                     {
                         return Err(op, s, 0x0A);
                     }
-                    byte[] refused = Denied(op, ofType[0], ofType[0].Handle, false);
+                    refused = Denied(op, ofType[0], ofType[0].Handle, false);
                     if (refused != null)
                     {
                         return refused;
@@ -326,18 +332,16 @@ namespace VirtualController
                                 ofType.TakeWhile(a => a.Value.Length == ofType[0].Value.Length && Denied(op, a, a.Handle, false) == null)
                                      .Select(a => new Buf().U16(a.Handle).B(Sub(new Buf().U16(a.End).A, 0, grouped)).B(Sub(a.Value, 0, length)).A));
                 case 0x0A: // Read
-                    return q.Length != 3 ? Err(op, 0, 0x04) : Denied(op, at, handle, false) ?? new Buf().U8(0x0B).B(Sub(at.Value, 0, Mtu - 1)).A;
+                    return Refused(q.Length == 3, false) ?? new Buf().U8(0x0B).B(Sub(at.Value, 0, Mtu - 1)).A;
                 case 0x0C: // Read Blob
-                    if (q.Length != 5 || Denied(op, at, handle, false) != null)
-                    {
-                        return q.Length != 5 ? Err(op, 0, 0x04) : Denied(op, at, handle, false);
-                    }
-                    return U16(q, 3) > at.Value.Length ? Err(op, handle, 0x07) : new Buf().U8(0x0D).B(Sub(at.Value, U16(q, 3), Mtu - 1)).A;
+                    return Refused(q.Length == 5, false)
+                        ?? (U16(q, 3) > at.Value.Length ? Err(op, handle, 0x07) : new Buf().U8(0x0D).B(Sub(at.Value, U16(q, 3), Mtu - 1)).A);
                 case 0x12: // Write
                 case 0x52: // Write Command
-                    if (q.Length < 3 || Denied(op, at, handle, true) != null)
+                    refused = Refused(q.Length >= 3, true);
+                    if (refused != null)
                     {
-                        return q.Length < 3 ? Err(op, 0, 0x04) : Denied(op, at, handle, true);
+                        return refused;
                     }
                     if (at.Type.Length == 2 && U16(at.Type, 0) == 0x2902 && q.Length != 5)
                     {
@@ -347,9 +351,10 @@ namespace VirtualController
                     Say("wrote {0:X4} {1}", handle, Hex(at.Value));
                     return new byte[] { 0x13 };
                 case 0x16: // Prepare Write
-                    if (q.Length < 5 || Denied(op, at, handle, true) != null)
+                    refused = Refused(q.Length >= 5, true);
+                    if (refused != null)
                     {
-                        return q.Length < 5 ? Err(op, 0, 0x04) : Denied(op, at, handle, true);
+                        return refused;
                     }
                     prepared.Add(Tuple.Create(at, U16(q, 3), Sub(q, 5, q.Length)));
                     return new Buf().U8(0x17).B(Sub(q, 1, q.Length)).A;

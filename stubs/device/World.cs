@@ -49,6 +49,12 @@ namespace VirtualController
         {
             return h == M ? HM : HS;
         }
+
+        /// <summary>The hosts of the link: the master, and the slave when it is a host.</summary>
+        public IEnumerable<Host> Hosts
+        {
+            get { return new[] { M, S }.Where(h => h != null); }
+        }
     }
 
     /// <summary>
@@ -188,7 +194,7 @@ namespace VirtualController
             {
                 return;
             }
-            foreach (Host h in new[] { c.M, c.S }.Where(h => h != null && (h != by || tellBy)))
+            foreach (Host h in c.Hosts.Where(h => h != by || tellBy))
             {
                 h.Event(0x05, new Buf().U8(0).U16(c.Handle(h)).U8(h == by ? 0x16 : reason).A);
             }
@@ -258,7 +264,7 @@ namespace VirtualController
             }
             bool refresh = c.Ltk != null;
             c.Ltk = masterKey;
-            foreach (Host h in new[] { c.M, c.S }.Where(h => h != null))
+            foreach (Host h in c.Hosts)
             {
                 if (refresh)
                 {
