@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Text;
 using System.Threading;
 using hci_coder;
 using Tellalor;
@@ -129,8 +131,8 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Opens the driver, then through Hci: reset, read BD_ADDR, scan until a simulated peripheral
-		/// reports, and connect to it.
+		/// Opens the driver, then through Hci: reset, read BD_ADDR, scan until Sensor reports, and connect
+		/// to it; then through L2cap, AttEngine and Gatt: discover its primary services and read its name.
 		/// </summary>
 		public static void RunHci(HciDriver driver, string id)
 		{
@@ -138,7 +140,7 @@ namespace Tests
 			var reported = new ManualResetEvent(false);
 			driver.HciEvent += (sender, interrupt, packet, e, data) =>
 			{
-				if (e is HciAdvPacketReportEvent r && report == null)
+				if (e is HciAdvPacketReportEvent r && report == null && r.GetDeviceAddress(0).ToString() == "C00000000001")
 				{
 					report = r;
 					reported.Set();
@@ -152,6 +154,8 @@ namespace Tests
 				Thread.Sleep(600);
 				var hci = new Hci(driver);
 				Assert.Equal(btle_status_codes_t.BTLE_NO_ERROR, hci.HciReset().GetStatus());
+				var data = new HciDataController(driver);
+				hci.HciReadBufferSize();
 				// The driver hands each event to Hci once: no second reply to the one command.
 				HciEvent extra;
 				Assert.False(driver.WaitForEvent(btle_event_code_t.BTLE_CMD_COMPLETE, 300, out extra), "second reply: " + extra);
@@ -168,6 +172,12 @@ namespace Tests
 				var connected = (HciLLConnectionCreatedEvent)hci.WaitForEvent(btle_event_code_t.BTLE_EVT_CODE_LE_CONNECTION_COMPLETE);
 				Assert.Equal(btle_status_codes_t.BTLE_NO_ERROR, connected.GetStatus());
 				Assert.Equal(report.GetDeviceAddress(0).ToString(), connected.GetPeerAddress().ToString());
+
+				GattUuid.AddUuid("PrimaryService", new BtUuid(0x2800));
+				var gatt = new Gatt(new AttEngine(new L2cap(connected.GetConnectionID(), driver, data), new AttDb(), new SduTimer()));
+				Assert.Equal(new[] { new BtUuid(0x1800), new BtUuid(0x1801), new BtUuid("3E5D0001-8F2C-4B7A-9A1E-0C5A1B2C3D4E") },
+					gatt.DiscoverAllPrimaryServices(new HandleRange(1, 0xFFFF)).Cast<GattPrimaryService>().Select(s => s.ServiceGroupUuid));
+				Assert.Equal("Sensor", Encoding.ASCII.GetString(gatt.ReadUsingCharacteristicUuid(new BtUuid(0x2A00), new HandleRange(1, 0xFFFF))));
 			}
 			finally
 			{

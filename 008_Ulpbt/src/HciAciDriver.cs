@@ -262,6 +262,10 @@ namespace Ulpbt
 				try
 				{
 					this.hciEvent(null, true, packet, hciEvent, hciDataPacket);
+					if (hciDataPacket != null && hciData != null)
+					{
+						hciData(packet, hciDataPacket);
+					}
 				}
 				catch (Exception e)
 				{
