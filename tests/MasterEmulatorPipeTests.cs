@@ -151,4 +151,44 @@ char F3A10003-5C2E-4D8B-9E77-1A2B3C4D5E6F notify 00
         emulator.SendDataNack(alert, 0x80);
         Assert.Equal("Sensor write 2A06 error 0x80", device.WaitFor("Sensor write 2A06"));
     }
+
+    [Fact]
+    public void FindInformationKeepsToOneUuidSizeSoThePeerWritesA128BitRxPipe()
+    {
+        string local = "3E5D04{0}-8F2C-4B7A-9A1E-0C5A1B2C3D4E";
+        emulator.SetupAddService(new BtUuid(string.Format(local, "01")), PipeStore.Local);
+        emulator.SetupAddCharacteristicDefinition(new BtUuid(string.Format(local, "02")), 3, new byte[0]);
+        int rx = emulator.SetupAssignPipe(PipeType.Rx);
+        OpenAndConnect();
+
+        device.Send("write Sensor " + string.Format(local, "02") + " CAFE01");
+        Assert.Equal("Sensor write " + string.Format(local, "02") + " ok", device.WaitFor("Sensor write"));
+        RunUntil(emulator, () => received.Count == 1);
+        Assert.Equal(rx, received[0].PipeNumber);
+        Assert.Equal(new byte[] { 0xCA, 0xFE, 0x01 }, received[0].PipeData);
+    }
+
+    [Fact]
+    public void PeerWritesOnlyReceivingPipesAndConfigurations()
+    {
+        emulator.SetupAddService(new BtUuid(0xFFF0), PipeStore.Local);
+        emulator.SetupAddCharacteristicDefinition(new BtUuid(0xFFF5), 1, new byte[] { 0x11 });
+        int set = emulator.SetupAssignPipe(PipeType.Set);
+        emulator.SetupAddCharacteristicDefinition(new BtUuid(0xFFF1), 1, new byte[] { 0 });
+        emulator.SetupAddCharacteristicDescriptor(new BtUuid(0x2902), 2, new byte[] { 0, 0 });
+        emulator.SetupAssignPipe(PipeType.TxSingle);
+        OpenAndConnect();
+
+        device.Send("write Sensor FFF5 99");
+        Assert.Equal("Sensor write FFF5 error 0x03", device.WaitFor("Sensor write FFF5"));
+        device.Send("write Sensor 2800 F1FF");
+        Assert.Equal("Sensor write 2800 error 0x03", device.WaitFor("Sensor write 2800"));
+        device.Send("write Sensor 2902 0100");
+        Assert.Equal("Sensor write 2902 ok", device.WaitFor("Sensor write 2902"));
+        device.Send("read Sensor FFF5");
+        Assert.Equal("Sensor read FFF5 0003 11", device.WaitFor("Sensor read FFF5"));
+        emulator.SetLocalData(set, new byte[] { 0x22 });
+        device.Send("read Sensor FFF5");
+        Assert.Equal("Sensor read FFF5 0003 22", device.WaitFor("Sensor read FFF5"));
+    }
 }

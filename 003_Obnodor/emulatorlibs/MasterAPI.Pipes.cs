@@ -143,7 +143,11 @@ namespace masteremulator
                 // TxSingle notifies, TxAck indicates, Rx and RxAck are written, Request and Set are read.
                 byte[] properties = { 0x10, 0x20, 0x0C, 0x08, 0x02, 0x02 };
                 setupCharacteristic.Properties |= properties[pipeType];
-                attDb.Write(setupCharacteristic.DeclarationHandle, Declaration(setupCharacteristic, setupCharacteristic.ValueHandle));
+                attDb.Write(setupCharacteristic.DeclarationHandle, Declaration(setupCharacteristic, setupCharacteristic.ValueHandle), AttDbCallerRole.App);
+                if (pipeType == PipeRx || pipeType == PipeRxAck)
+                {
+                    attDb.SetWritePermission(setupCharacteristic.ValueHandle, AttHeadLinkStates.PlainTextLink);
+                }
             }
             pipes.Add(pipe);
             return pipe.Number;
@@ -167,7 +171,8 @@ namespace masteremulator
 
         private ushort AddLocalRow(BtUuid uuid, byte[] value, int maxLength)
         {
-            var head = new AttDbHead { MaxLength = maxLength, Read = AttHeadLinkStates.PlainTextLink, Write = AttHeadLinkStates.PlainTextLink };
+            // The peer may write the client characteristic configurations, and the values of Rx and RxAck pipes (SetupAssignPipe).
+            var head = new AttDbHead { MaxLength = maxLength, Read = AttHeadLinkStates.PlainTextLink, Write = uuid == CccdUuid ? AttHeadLinkStates.PlainTextLink : 0 };
             attDb.AddRow(head, nextLocalHandle, uuid, value ?? new byte[0]);
             return nextLocalHandle++;
         }
@@ -460,7 +465,7 @@ namespace masteremulator
             Characteristic characteristic = found.Characteristic;
             try
             {
-                attDb.Write(characteristic.ValueHandle, data);
+                attDb.Write(characteristic.ValueHandle, data, AttDbCallerRole.App);
             }
             catch (AttException e)
             {

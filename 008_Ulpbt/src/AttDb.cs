@@ -117,7 +117,8 @@ namespace Ulpbt
         /// <returns>True if link state is valid for the attribute operation.</returns>
         private bool checkIfValidOperation(AttHeadLinkStates attributeSetting, AttDbLinkState currentLinkState)
         {
-            bool isValid = true;
+            // AttDbLinkState numbers the states 0, 1, 2; AttHeadLinkStates has one bit for each.
+            bool isValid = (attributeSetting & (AttHeadLinkStates)(1 << (int)currentLinkState)) != 0;
             return isValid;
         }
 
@@ -127,6 +128,14 @@ namespace Ulpbt
         /// <param name="handle">Attribute handle.</param>
         /// <param name="value">New attribute value to write.</param>
         public void Write(ushort handle, byte[] value)
+        {
+            Write(handle, value, AttDbCallerRole.Att);
+        }
+
+        /// <summary>
+        /// Writes an attribute; the App may also write what the attribute's write permission refuses the Att.
+        /// </summary>
+        public void Write(ushort handle, byte[] value, AttDbCallerRole role)
         {
             DataRow row = findRowFromHandle(handle);
 
@@ -143,7 +152,7 @@ namespace Ulpbt
             }
 
             // Check if write is valid according to the attribute's write setting.
-            bool writeIsValid = checkIfValidOperation(head.Write, LinkState);
+            bool writeIsValid = role == AttDbCallerRole.App || checkIfValidOperation(head.Write, LinkState);
 
             if (!writeIsValid)
             {
@@ -156,6 +165,17 @@ namespace Ulpbt
             {
                 ValueUpdated(handle, value);
             }
+        }
+
+        /// <summary>
+        /// Sets the write permission of an attribute.
+        /// </summary>
+        public void SetWritePermission(ushort handle, AttHeadLinkStates write)
+        {
+            DataRow row = findRowFromHandle(handle);
+            AttDbHead head = (AttDbHead)row["Head"];
+            head.Write = write;
+            row["Head"] = head;
         }
 
         /// <summary>

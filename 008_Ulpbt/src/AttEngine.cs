@@ -365,9 +365,13 @@ namespace Ulpbt
             {
                 returnList = attDb.FindInformation(startingHandle, endingHandle);
 
+                // One format for the whole response, that of the first attribute; the peer asks again from the next handle.
+                bool first16Bit = returnList[0].Uuid.HasBtBase();
+                returnList = returnList.TakeWhile(h => h.Uuid.HasBtBase() == first16Bit).ToList();
+
                 // All OK. Construct return packet.
                 AttFindInformationResponse findInfoResp = new AttFindInformationResponse();
-                findInfoResp.Format = AttFormat.HandleAnd16BitUuid;
+                findInfoResp.Format = first16Bit ? AttFormat.HandleAnd16BitUuid : AttFormat.HandleAnd128BitUuid;
                 findInfoResp.InformationData = returnList;
                 response = findInfoResp;
             }
