@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using LEControlPanel;
@@ -15,7 +17,7 @@ using static GuiTests;
 /// </summary>
 public class MainWindowTests : IDisposable
 {
-    const string Sensor = "C00000000001", Lock = "00005E0053F1";
+    const string Sensor = "C00000000001", Lock = "00005E0053F1", Keypad = "C00000000003";
     readonly VirtualDevice device = new VirtualDevice("central", "peer");
     MainForm main;
 
@@ -84,11 +86,12 @@ public class MainWindowTests : IDisposable
         return node;
     }
 
-    void Passkey(string passkey, string result)
+    /// <summary>Bonds, typing the text into the prompt, until the device prints the result.</summary>
+    void Passkey(string text, string result)
     {
-        WithDialogs(() => { Click("Connection", "Bond"); Expect("Lock " + result); }, f =>
+        WithDialogs(() => { Click("Connection", "Bond"); Expect(result); }, f =>
         {
-            All<TextBox>(f).Single().Text = passkey;
+            All<TextBox>(f).Single().Text = text;
             f.AcceptButton.PerformClick();
         });
     }
@@ -150,13 +153,43 @@ public class MainWindowTests : IDisposable
     {
         TreeNode lockNode = Connect(Lock);
         Expect("Lock connected");
-        Passkey("111111", "pairing failed");
+        Passkey("111111", "Lock pairing failed");
         // Bond is refused until the engine has ended the failed pairing.
         Pump(() => Log().Any(l => l.Contains("Pairing failed")));
         Thread.Sleep(200);
         Assert.Equal("Bonded: False", lockNode.Nodes["Bonded"].Text);
-        Passkey("123456", "paired");
+        Passkey("123456", "Lock paired");
         Pump(() => lockNode.Nodes["Bonded"].Text == "Bonded: True");
+    }
+
+    [Fact]
+    public void BondAsksForTheOobKeyOrShowsThePasskeyToEnterOnThePeer()
+    {
+        Connect(Keypad);
+        Expect("Keypad connected");
+        Options(f => Find<RadioButton>(f, "rbOobPresent").Checked = true);
+        Passkey("no key", "Keypad pairing failed 0x02");
+        Pump(() => Log().Any(l => l.Contains("Pairing failed")));
+        Thread.Sleep(200);
+        Passkey("00112233445566778899AABBCCDDEEFF", "Keypad paired");
+
+        Options(f => Find<RadioButton>(f, "rbOobNotPresent").Checked = true);
+        WithDialogs(() => { Click("Connection", "Bond"); Expect("Keypad paired"); }, f =>
+        {
+            // Mono's message box keeps its text in a private field.
+            string text = string.Concat(f.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Select(field => field.GetValue(f) as string));
+            device.Send("passkey Keypad " + Regex.Match(text, @"\d{6}").Value);
+            f.Close();
+        });
+    }
+
+    [Fact]
+    public void PeerRequestOutsideTheDialogsRangesIsRejected()
+    {
+        Connect(Lock);
+        Expect("Lock connected");
+        device.Send("connparam Lock 4 8 0 300");
+        Expect("Lock connparam rejected");
     }
 
     [Fact]

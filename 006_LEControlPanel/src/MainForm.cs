@@ -71,6 +71,7 @@ namespace LEControlPanel
             api.Driver.HciEvent += OnHciEvent;
             GattResponse.GattResponseEvent += OnGattResponse;
             GattResponse.PasskeyRequestEvent += OnPasskeyRequest;
+            GattResponse.OobKeyRequestEvent += OnOobKeyRequest;
 
             // OK calls OptionsHaveChanged without a null check, so it is handled before the form
             // can be shown; the options are applied once here as well.
@@ -176,6 +177,7 @@ namespace LEControlPanel
         {
             GattResponse.GattResponseEvent -= OnGattResponse;
             GattResponse.PasskeyRequestEvent -= OnPasskeyRequest;
+            GattResponse.OobKeyRequestEvent -= OnOobKeyRequest;
             api.Driver.HciEvent -= OnHciEvent;
             api.Close();
             base.Dispose(disposing);
@@ -387,6 +389,27 @@ namespace LEControlPanel
             }));
         }
 
+        /// <summary>
+        /// Asks the user for the OOB key on the UI thread: 32 hex digits, least significant octet first as
+        /// SmpCentral takes it; null when none is given.
+        /// </summary>
+        private byte[] OnOobKeyRequest()
+        {
+            return (byte[])Invoke(new Func<byte[]>(() =>
+            {
+                string text = Prompt("OOB key", null) as string;
+                try
+                {
+                    byte[] key = text == null ? null : PackUnpack.ConvertHexStringToByteArray(text);
+                    return key != null && key.Length == 16 ? key : null;
+                }
+                catch (FormatException)
+                {
+                    return null;
+                }
+            }));
+        }
+
         private void OnHciEvent(object sender, bool interruptTriggered, byte[] packet, HciEvent hciEvent, HciDataPacket dataPacket)
         {
             HciAdvPacketReportEvent report = hciEvent as HciAdvPacketReportEvent;
@@ -423,6 +446,9 @@ namespace LEControlPanel
                     case GattResponse.ResponseCategory.ConnectionUpdateRequest:
                         OnPeerConnectionUpdate((Tuple<int, double, double, int, int>)data);
                         break;
+                    case GattResponse.ResponseCategory.PasskeyDisplay:
+                        MessageBox.Show(this, string.Format("Enter the passkey {0:D6} on the peer.", data), Text);
+                        break;
                 }
             });
         }
@@ -438,9 +464,18 @@ namespace LEControlPanel
                 connectionUpdate.Identifier = request.Item1;
                 connectionUpdate.ConnectionIntervalMinMs = request.Item2;
                 connectionUpdate.ConnectionIntervalMaxMs = request.Item3;
-                connectionUpdate.ConnectionIntervalMs = request.Item2;
-                connectionUpdate.Latency = request.Item4;
-                connectionUpdate.SupervisionTimeoutMs = request.Item5;
+                try
+                {
+                    connectionUpdate.ConnectionIntervalMs = request.Item2;
+                    connectionUpdate.Latency = request.Item4;
+                    connectionUpdate.SupervisionTimeoutMs = request.Item5;
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    // Outside the dialog's ranges: rejected, with the response its Reject sends.
+                    OnScriptCommand(connectionUpdate, new ScriptEventArgs(string.Format("SendConnectionUpdateResponse({0}, 1)", request.Item1)));
+                    return;
+                }
                 connectionUpdate.RequestingScriptCommand += OnScriptCommand;
                 if (options.AutoConnectionUpdateResponse)
                 {
