@@ -464,6 +464,7 @@ namespace LEControlPanel
                 connectionUpdate.Identifier = request.Item1;
                 connectionUpdate.ConnectionIntervalMinMs = request.Item2;
                 connectionUpdate.ConnectionIntervalMaxMs = request.Item3;
+                connectionUpdate.RequestingScriptCommand += OnScriptCommand;
                 try
                 {
                     connectionUpdate.ConnectionIntervalMs = request.Item2;
@@ -472,11 +473,10 @@ namespace LEControlPanel
                 }
                 catch (ArgumentOutOfRangeException)
                 {
-                    // Outside the dialog's ranges: rejected, with the response its Reject sends.
-                    OnScriptCommand(connectionUpdate, new ScriptEventArgs(string.Format("SendConnectionUpdateResponse({0}, 1)", request.Item1)));
+                    // Outside the dialog's ranges: rejected, as its Reject does.
+                    connectionUpdate.SendReject();
                     return;
                 }
-                connectionUpdate.RequestingScriptCommand += OnScriptCommand;
                 if (options.AutoConnectionUpdateResponse)
                 {
                     connectionUpdate.SendAutoAcceptUpdate(options.AutoConnectonInterval);

@@ -223,8 +223,16 @@ namespace LEControlPanel
 
         private void btnReject_Click(object sender, EventArgs e)
         {
-            SendResponseCommand(ResponseType.Rejected);
+            SendReject();
             Close();
+        }
+
+        /// <summary>
+        /// Answers the peer's request with Rejected, as the Reject button does.
+        /// </summary>
+        public void SendReject()
+        {
+            SendResponseCommand(ResponseType.Rejected);
         }
 
         private void SendUpdate()
