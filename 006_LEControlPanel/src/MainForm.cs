@@ -400,8 +400,8 @@ namespace LEControlPanel
                 string text = Prompt("OOB key", null) as string;
                 try
                 {
-                    byte[] key = text == null ? null : PackUnpack.ConvertHexStringToByteArray(text);
-                    return key != null && key.Length == 16 ? key : null;
+                    byte[] key = PackUnpack.ConvertHexStringToByteArray(text ?? "");
+                    return key.Length == 16 ? key : null;
                 }
                 catch (FormatException)
                 {
