@@ -203,8 +203,8 @@ namespace Aci
         }
 
         /// <summary>
-        /// A failed transfer is reported through the event, not thrown, and the rx buffer is still
-        /// parsed. The frees are skipped if anything above them throws, leaking both buffers.
+        /// A failed transfer is reported through the event, not thrown, and the rx buffer is then
+        /// not parsed. The frees are skipped if anything above them throws, leaking both buffers.
         /// </summary>
         private Byte[] readAndWrite(byte[] txPacket)
         {
@@ -217,7 +217,8 @@ namespace Aci
             bool status = aciDll.acimTxRx(txBuffer, rxBuffer);
             CheckStatus(status);
 
-            packetRx = postProcessRxBuffer(rxBuffer);
+            if (status)
+                packetRx = postProcessRxBuffer(rxBuffer);
 
             if (rxBuffer != IntPtr.Zero)
                 Marshal.FreeHGlobal(rxBuffer);
