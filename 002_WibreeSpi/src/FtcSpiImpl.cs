@@ -128,6 +128,7 @@ namespace WibreeSpi
             ResetIsActiveLow = true;
             this.ft2232 = ft2232;
             msbFirst = isDataSentMsb;
+            SpiEndiannessMSB = isDataSentMsb;
             this.spiWorkaroundEnabled = true;
         }
 
@@ -145,7 +146,11 @@ namespace WibreeSpi
         ~FtcSpiImpl()
         {
             // Runs on the finalizer thread; Close can throw if the driver reports an error.
-            Close();
+            try
+            {
+                Close();
+            }
+            catch { }
         }
         #endregion
 
