@@ -193,7 +193,7 @@ namespace Tellalor
             private static extern cFTD2xx.FT_STATUS FT_SetDataCharacteristics(UInt32 ftHandle, byte WordLength, byte StopBits, byte Parity);
 
             [System.Runtime.InteropServices.DllImport("FTD2XX.dll")]
-            private static extern cFTD2xx.FT_STATUS FT_SetFlowControl(UInt32 ftHandle, char FlowControl, byte XonChar, byte XoffChar);
+            private static extern cFTD2xx.FT_STATUS FT_SetFlowControl(UInt32 ftHandle, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U2)] char FlowControl, byte XonChar, byte XoffChar);
 
             [System.Runtime.InteropServices.DllImport("FTD2XX.dll")]
             private static extern cFTD2xx.FT_STATUS FT_ResetDevice(UInt32 ftHandle);
@@ -548,8 +548,8 @@ namespace Tellalor
                 fixed (Char** devA = new Char*[21])
                 {
                     // Receives the device count the driver writes. It is read back as a single
-                    // Char value.
-                    fixed (Char* num = new Char[1])
+                    // 32-bit value.
+                    fixed (UInt32* num = new UInt32[1])
                     {
                         for (i = 0; i < 20; ++i)
                             devA[i] = (Char*)System.Runtime.InteropServices.Marshal.AllocHGlobal(64);
@@ -651,8 +651,8 @@ namespace Tellalor
             }
 
             /// <summary>
-            /// FlowControl values are 16-bit masks. Casting to char keeps all 16 bits, which
-            /// matches the native 16-bit parameter.
+            /// FlowControl values are 16-bit masks. Casting to char keeps all 16 bits, and the
+            /// native parameter is marshalled as an unsigned 16-bit value.
             /// </summary>
             public cFTD2xx.FT_STATUS SetFlowControl(FlowControl flowControl, byte xonChar, byte xoffChar)
             {
