@@ -338,8 +338,10 @@ namespace FlashProg
         /// </summary>
         private void proc_Exited(object sender, EventArgs e)
         {
+            // Waits until the redirected output has been fully read, so late lines are shown first
+            ((Process)sender).WaitForExit();
             // The Invoke is needed to call UI changing functions from the callback
-            this.BeginInvoke(new MethodInvoker(() =>
+            SafeBeginInvoke(new MethodInvoker(() =>
             {
                 setButtonsEnabledState(true);
 
@@ -375,7 +377,7 @@ namespace FlashProg
         private void proc_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
             // Append to text box with Invoke to enable access from UI thread
-            tbOutput.BeginInvoke(new MethodInvoker(() => {
+            SafeBeginInvoke(new MethodInvoker(() => {
                 // Data is null when a stream closes; empty lines are dropped as well.
                 if (!String.IsNullOrEmpty(e.Data))
                 {
@@ -383,6 +385,21 @@ namespace FlashProg
                     tbOutput.AppendText("\n");        
                 }
             }));
+        }
+
+        /// <summary>
+        /// Posts the action to the UI thread unless the form is already closed.
+        /// </summary>
+        private void SafeBeginInvoke(MethodInvoker action)
+        {
+            try
+            {
+                this.BeginInvoke(action);
+            }
+            catch (InvalidOperationException)
+            {
+                // The form's handle is gone, so there is nothing left to update.
+            }
         }
 
         #endregion
