@@ -97,14 +97,18 @@ namespace LEControlPanel
         {
             // Swapping the batch out before processing keeps updates added during the loop for the
             // next tick.
-            if (updatedNodeAttributePairs.Count == 0) return;
+            Dictionary<TreeNode, GattAttribute> updatedNodeAttributeSet;
+            lock (updatedNodeAttributePairs)
+            {
+                if (updatedNodeAttributePairs.Count == 0) return;
 
-            // Having a copy of a dictionary while the original is used to update the view may
-            // minimize the risk of missing a new attribute received while we are processing the message.
-            var updatedNodeAttributeSet = new Dictionary<TreeNode, GattAttribute>(updatedNodeAttributePairs);
+                // Having a copy of a dictionary while the original is used to update the view may
+                // minimize the risk of missing a new attribute received while we are processing the message.
+                updatedNodeAttributeSet = new Dictionary<TreeNode, GattAttribute>(updatedNodeAttributePairs);
 
-            // Clear the original dictionary.
-            updatedNodeAttributePairs.Clear();
+                // Clear the original dictionary.
+                updatedNodeAttributePairs.Clear();
+            }
 
             foreach(var nodeAttribute in updatedNodeAttributeSet)
             {
@@ -139,7 +143,10 @@ namespace LEControlPanel
             var node = nodes[0];
 
             // The last attribute for a node within a tick replaces any earlier one.
-            updatedNodeAttributePairs[node] = attr;
+            lock (updatedNodeAttributePairs)
+            {
+                updatedNodeAttributePairs[node] = attr;
+            }
 
         }
 
