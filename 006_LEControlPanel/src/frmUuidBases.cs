@@ -48,21 +48,21 @@ public partial class frmUuidBases : Form
 
         foreach (String _uuidBaseString in Properties.Settings.Default.UuidBases)
         {
-            // Each stored entry is "name:value"; Split keeps any further ':' pieces, and only the
-            // first two are used.
-            var _splitStrings = _uuidBaseString.Split(uuidBaseSeparator);
+            // Each stored entry is "name:value"; a UUID base holds no ':', so the last one ends
+            // the name.
+            var _separatorIndex = _uuidBaseString.LastIndexOf(uuidBaseSeparator);
             var _name = string.Empty;
             var _uuidBase = string.Empty;
 
             try
             {
-                _name = _splitStrings[0];
-                _uuidBase = _splitStrings[1];
+                _name = _uuidBaseString.Substring(0, _separatorIndex);
+                _uuidBase = _uuidBaseString.Substring(_separatorIndex + 1);
             }
             catch (Exception)
             {
-                // An entry with no ':' has a single piece, so index 1 throws and the whole load
-                // fails rather than skipping that entry.
+                // An entry with no ':' makes Substring throw, and the whole load fails rather than
+                // skipping that entry.
                 throw new ArgumentException("Invalid format of stored vendor specific UUID bases");
             }
 
