@@ -258,10 +258,11 @@ namespace Ulpbt.Aci
                 //call the unmanaged function
                 bool success = aciDll.acimTxRx(txBuffer, rxBuffer);
                 // A failed transaction is reported through ExceptionOccuredEvent and does not
-                // throw. The rx buffer is still parsed afterwards.
+                // throw. The rx buffer is parsed only when the transaction succeeded.
                 CheckStatus(success);
 
-                validRxPacket = postProcessRxBuffer(rxBuffer);
+                if (success)
+                    validRxPacket = postProcessRxBuffer(rxBuffer);
             }
             finally
             {
