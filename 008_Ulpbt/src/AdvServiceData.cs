@@ -52,8 +52,8 @@ namespace Ulpbt
         public override string GetContentAsString()
         {
             // If the content is shorter than 2 bytes, GetServiceData returns null and
-            // BitConverter.ToString throws.
-            return String.Format("Uuid:0x{0:X4} Data:{1}", GetServiceDataUuid() , BitConverter.ToString(GetServiceData()));
+            // the data is shown as empty.
+            return String.Format("Uuid:0x{0:X4} Data:{1}", GetServiceDataUuid() , BitConverter.ToString(GetServiceData() ?? new byte[0]));
         }
     }
 }
