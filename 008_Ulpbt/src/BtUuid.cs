@@ -221,16 +221,16 @@ namespace Ulpbt
 
 		/// <summary>
 		///   Extract the device UUID base from the given UUID by zeroing the two UUID value bytes, setting the
-		///   UUID to the form 00000000-XXXX-XXXX-XXXX-XXXXXXXXXXXX.
+		///   UUID to the form XXXX0000-XXXX-XXXX-XXXX-XXXXXXXXXXXX.
 		///   Many vendors let the low order byte be zero.
 		/// </summary>
 		/// <returns>The extracted device UUID base.</returns>        
 		private Uint128 extractBaseUuid()
 		{
-			// Blanks the first 8 hex characters of GetHexString. With the Bluetooth base this
+			// Blanks hex characters 4 to 7 of GetHexString. With the Bluetooth base this
 			// reproduces BtBaseUuid, which is why HasBtBase can compare strings.
 			var uuidParts = splitUuid128IntoParts();
-			uuidParts[0] = "00000000";
+			uuidParts[0] = uuidParts[0].Substring(0, 4) + "0000";
 
 		    var uuidBaseString = string.Join("", uuidParts);
 		    var ret = new Uint128(uuidBaseString);
