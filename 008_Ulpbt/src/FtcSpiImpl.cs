@@ -91,6 +91,7 @@ namespace Ulpbt
             this.ft2232 = ft2232;
 
             msbFirst = isDataSentMsb;
+            SpiEndiannessMSB = isDataSentMsb;
             spiWorkaroundEnabled = true;
         }
 
@@ -102,7 +103,11 @@ namespace Ulpbt
 
         ~FtcSpiImpl()
         {
-            Close();
+            try
+            {
+                Close();
+            }
+            catch { }
         }
 
         #region Private helper methods
