@@ -42,6 +42,7 @@ namespace Ulpbt
 		}
 		
 		private IAciDriver aciDriver;
+		private bool setupDone;
 
 		public HciAciDriver( IAciDriver aciDriver )
 		{
@@ -67,6 +68,12 @@ namespace Ulpbt
 		/// </summary>
 		private void openSetup()
 		{
+			if (setupDone)
+			{
+				return;
+			}
+			setupDone = true;
+
 			StartProcessQueueThread();
 
 			aciDriver.PacketReceivedEvent += HciAciDriver_PacketReceivedEvent;
@@ -81,7 +88,7 @@ namespace Ulpbt
 		
 		/// <summary>
 		/// A second call while already open does nothing. IsOpen becomes true only when the link
-		/// reports its opened state, so two quick calls before that report can both run the setup.
+		/// reports its opened state; the setup itself runs only once until the driver is closed.
 		/// </summary>
 		public override void Open( string serialNumber )
 		{
@@ -120,6 +127,7 @@ namespace Ulpbt
 			aciDriver.PacketReceivedEvent -= HciAciDriver_PacketReceivedEvent;
 			aciDriver.StateChangedEvent -= HciAciDriver_StateChangedEvent;
 			aciDriver.ExceptionOccuredEvent -= HciAciDriver_ExceptionOccuredEvent;
+			setupDone = false;
 
 			Debugging.Entry("HciAciDriver closed");
 		}
