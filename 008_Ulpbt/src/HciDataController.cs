@@ -516,7 +516,14 @@ namespace Ulpbt
 
         private void SendPacket(object packet)
         {
-            this.SendPacket((HciDataPacket)packet);
+            try
+            {
+                this.SendPacket((HciDataPacket)packet);
+            }
+            catch (TimeoutException e)
+            {
+                UlpbtUtils.Debugging.Entry(e.ToString());
+            }
         }
 
         /// <summary>
@@ -669,10 +676,10 @@ namespace Ulpbt
             if (this.DataThroughputUpdated == null)
                 return;
 
-            // Counters are cleared every tick, so this compares the current interval with the
-            // previous one. Two intervals with the same nonzero packet count therefore look idle.
-            bool isReceivedEvents = (packetsReceivedCounter != this.previousPacketsReceivedCounter);
-            bool isSentEvents = (packetsSentCounter != this.previousPacketsSentCounter);
+            // Counters are cleared every tick, so any nonzero count means traffic in this
+            // interval.
+            bool isReceivedEvents = (packetsReceivedCounter != 0);
+            bool isSentEvents = (packetsSentCounter != 0);
 
             if (isReceivedEvents == false && isSentEvents == false)
             {
