@@ -20,6 +20,7 @@ namespace Ulpbt
         private SpiDevice spi;
         private Thread hciInterruptPinThreadInstance = null;
         private HciInterruptPinThread hciInterruptPinThread;
+        private volatile bool stopPolling = false;
 
         private bool setup = false;
 
@@ -42,7 +43,7 @@ namespace Ulpbt
             /// Stop the InterruptPinThread if it is (presumably) still alive
             if (hciInterruptPinThread != null)
             {
-                HciInterruptPinThread.Stop();
+                stopPolling = true;
             }
         }
 
@@ -94,6 +95,7 @@ namespace Ulpbt
             // setup is set before the threads start, because CheckIsOpen depends on it for every
             // write.
             setup = true;
+            stopPolling = false;
             StartProcessQueueThread();
 
             // The poll thread shares handshakeMutex with WriteRaw and Reset, which keeps the SPI
@@ -160,7 +162,7 @@ namespace Ulpbt
         {
             if (hciInterruptPinThread != null)
             {
-                HciInterruptPinThread.Stop();
+                stopPolling = true;
             }
 
             /// Allow the InterruptPinThread some extra time to exit nicely
@@ -518,7 +520,7 @@ namespace Ulpbt
                 bool isPinAssertActive;
                 byte[] fetchedPacket;
 
-                while (doRun)
+                while (doRun && !hciFtdiSpiDriver.stopPolling)
                 {
                     System.Threading.Thread.Sleep(interruptPinThreadSleep);
                     try
