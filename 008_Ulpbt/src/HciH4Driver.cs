@@ -347,6 +347,7 @@ namespace Ulpbt
                 catch (Exception e)
                 {
                     Debugging.Entry(e.ToString());
+                    break;
                 }
             }
         }
