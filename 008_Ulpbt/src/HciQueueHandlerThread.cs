@@ -75,17 +75,24 @@ namespace Ulpbt
                             currentHciEvent.GetEventId().ToString(), eventId.ToString()));
                     }
 
-                    if (currentHciEvent.GetEventId() == eventId)
+                    // Taking the event and clearing the slot under one lock keeps a second
+                    // waiter from receiving the same event; the property lock is reentrant for
+                    // the same thread.
+                    HciEvent matched = null;
+                    lock (eventLock)
                     {
-                        // Taking the event and clearing the slot under one lock keeps a second
-                        // waiter from receiving the same event; the property lock is reentrant for
-                        // the same thread.
-                        lock (eventLock)
+                        HciEvent candidate = currentHciEvent;
+                        if (candidate != null && candidate.GetEventId() == eventId)
                         {
-                            _event = currentHciEvent;
+                            matched = candidate;
                             currentHciEvent = null;
-                            retVal = true;
                         }
+                    }
+
+                    if (matched != null)
+                    {
+                        _event = matched;
+                        retVal = true;
                     }     
                     else 
                     {
