@@ -174,7 +174,14 @@ namespace Ulpbt
         /// <returns>The current object's hash code</returns>
         public override int GetHashCode()
         {
-            return _value.GetHashCode();
+            int hash = 17;
+
+            foreach (byte b in _value)
+            {
+                hash = unchecked(hash * 31 + b);
+            }
+
+            return hash;
         }
         #region Operators
         /// <summary>
