@@ -92,7 +92,7 @@ namespace Ulpbt
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return address.GetHashCode();
         }
         #endregion
     }
