@@ -113,13 +113,13 @@ namespace UlpbtUtils
             }
 
             var glyphSize = RadioButtonRenderer.GetGlyphSize(pevent.Graphics, state);
-            Rectangle clientRectangle = pevent.ClipRectangle;
-            // The text area starts after the glyph; e.g. a 13-pixel glyph in a 100-pixel clip
+            Rectangle clientRectangle = ClientRectangle;
+            // The text area starts after the glyph; e.g. a 13-pixel glyph in a 100-pixel control
             // leaves 87 pixels starting at x 13.
             clientRectangle.Width -= glyphSize.Width;
             clientRectangle.Location = new Point(clientRectangle.Left + glyphSize.Width, clientRectangle.Top);
 
-            // The glyph is centred vertically in the clip rectangle and always drawn at x 0.
+            // The glyph is centred vertically in the control and always drawn at x 0.
             RadioButtonRenderer.DrawRadioButton(pevent.Graphics, new Point(0, clientRectangle.Height / 2 - glyphSize.Height / 2), clientRectangle, Text, Font, Focused, state);
         }
 
