@@ -88,9 +88,12 @@ namespace UlpbtUtils
 
             // Any partial text from Write is emitted as its own line before this entry, which
             // keeps the order.
-            FlushWriteBuffer();
-            FormatString(ref entry);
-            Trace.WriteLine(entry);
+            lock (lockObject)
+            {
+                FlushWriteBuffer();
+                FormatString(ref entry);
+                Trace.WriteLine(entry);
+            }
         }
 
         /// <summary>
@@ -122,7 +125,10 @@ namespace UlpbtUtils
             if (LogLevel != LogVerbosity.High)
                 return;
 
-            writeBuffer.Append(entry);
+            lock (lockObject)
+            {
+                writeBuffer.Append(entry);
+            }
         }
 
         static void FlushWriteBuffer()
