@@ -136,17 +136,20 @@ namespace UlpbtUtils
         {
             // Takes a snapshot of the count so that items added during the loop wait for the next
             // tick.
-            int count = logQueue.Count;
-            if (count == 0)
-                return;
-
-            // The grid is detached while adding rows so it does not refresh once per row.
-            gridView.DataSource = null;
-
-            for (int i = 0; i < count; ++i)
+            lock (logQueueLock)
             {
-                string logEntry = logQueue.Dequeue();
-                logBindingList.Add(new LogString(logEntry));
+                int count = logQueue.Count;
+                if (count == 0)
+                    return;
+
+                // The grid is detached while adding rows so it does not refresh once per row.
+                gridView.DataSource = null;
+
+                for (int i = 0; i < count; ++i)
+                {
+                    string logEntry = logQueue.Dequeue();
+                    logBindingList.Add(new LogString(logEntry));
+                }
             }
 
             gridView.DataSource = logBindingList;
@@ -176,8 +179,11 @@ namespace UlpbtUtils
         /// </summary>
         public override void Write(string message)
         {
-            writeBuffer.Append(message);
-            writeBuffer.Append(" ");
+            lock (logQueueLock)
+            {
+                writeBuffer.Append(message);
+                writeBuffer.Append(" ");
+            }
         }
 
         void FlushWriteBuffer()
@@ -191,9 +197,12 @@ namespace UlpbtUtils
 
         public override void WriteLine(string message)
         {
-            FlushWriteBuffer();
-            // When the queue is full the oldest unshown line is dropped.
-            logQueue.Enqueue(message);
+            lock (logQueueLock)
+            {
+                FlushWriteBuffer();
+                // When the queue is full the oldest unshown line is dropped.
+                logQueue.Enqueue(message);
+            }
         }
     }
 
