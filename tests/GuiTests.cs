@@ -237,6 +237,8 @@ public class GuiTests
             settings.Reload();
             Assert.Equal(new[] { before[0], "Vendor:11223344556677889900AABBCCDDEEFF" }, settings.UuidBases.Cast<string>());
             Assert.Equal("Vendor", frmUuidBases.ParseUuidBaseStringCollection()[1].Name);
+            settings.UuidBases.Add("Lab: Vendor:11223344556677889900AABBCCDDEEFF");
+            Assert.Equal("Lab: Vendor", frmUuidBases.ParseUuidBaseStringCollection()[2].Name);
         }
         finally
         {
@@ -246,10 +248,11 @@ public class GuiTests
         }
     }
 
-    static HciAdvPacketReportEvent Report(byte eventType, string name)
+    static HciAdvPacketReportEvent Report(byte eventType, string name, params byte[] more)
     {
         var data = new List<byte> { 0x02, 0x01, 0x06, (byte)(name.Length + 1), 0x09 };
         data.AddRange(name.Select(c => (byte)c));
+        data.AddRange(more);
         var parameters = new List<byte> { 0x02, 0x01, eventType, 0x00, 0x66, 0x55, 0x44, 0x33, 0x22, 0x11, (byte)data.Count };
         parameters.AddRange(data);
         parameters.Add(0xC4);
@@ -272,6 +275,10 @@ public class GuiTests
 
         scan.MarkBondedDevices(new List<WbDeviceAddress> { report.GetDeviceAddress(0) });
         Assert.Equal("Bonded: True", root.Nodes["Bonded"].Text);
+
+        // Service data shorter than its UUID is shown empty.
+        scan.AddAdvertisingReport(Report(0x00, "Thermo", 0x02, 0x16, 0x0D), null);
+        Assert.Equal("ServiceData: Uuid:0x0000 Data:", root.Nodes["AdvData"].Nodes["ServiceData"].Text);
     }
 
     [Fact]
