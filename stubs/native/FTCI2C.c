@@ -1,6 +1,6 @@
 /*
  * Stand-in for FTDI's FTCI2C.dll (the I2C helper library over an FT2232 in MPSSE mode), as bound by
- * 004_Tellalor's cFTCI2C wrapper. It holds the entry points that wrapper's public methods reach, over a
+ * Tellalor's cFTCI2C wrapper. It holds the entry points that wrapper's public methods reach, over a
  * plain simulated bus: one FT2232 channel A ("Dual RS232 A", location 0x211) whose I2C bus carries one
  * memory of 64 KiB at device address 0xA0 that keeps what is written.
  * Control bytes are the device address byte, then the memory address, most significant byte first.

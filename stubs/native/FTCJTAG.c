@@ -1,6 +1,6 @@
 /*
  * Stand-in for FTDI's FTCJTAG.dll (the JTAG helper library over an FT2232 in MPSSE mode), as bound by
- * 004_Tellalor's cFTCJTAG wrapper. That wrapper's public methods reach only counting, opening and closing
+ * Tellalor's cFTCJTAG wrapper. That wrapper's public methods reach only counting, opening and closing
  * the adapter and the library version, so only those entry points are here, over one FT2232 channel A.
  * They are built from ftc_common.h, which FTCSPI.c and FTCI2C.c share. Status codes are the wrapper's
  * FTC_STATUS values.

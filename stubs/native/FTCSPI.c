@@ -1,6 +1,6 @@
 /*
  * Stand-in for FTDI's FTCSPI.dll (the SPI helper library over an FT2232 in MPSSE mode), as bound by
- * 004_Tellalor's cFTCSPI wrapper. It holds the entry points that wrapper's public methods reach, over a
+ * Tellalor's cFTCSPI wrapper. It holds the entry points that wrapper's public methods reach, over a
  * plain simulated bus: one FT2232 channel A ("Dual RS232 A", location 0x211) whose SPI bus carries one
  * memory of 64 KiB that keeps what is written.
  * The memory takes a command byte and a big-endian address in the control bytes: 0x02 then address

@@ -1,6 +1,6 @@
 /*
- * Stand-in for FTDI's D2XX driver library FTD2XX.dll, with the entry points that 004_Tellalor's cFTD2xx
- * reaches from 008_Ulpbt's FtcSpiImpl. It emulates one FT2232 (serials FTSIM01A / FTSIM01B, present while
+ * Stand-in for FTDI's D2XX driver library FTD2XX.dll, with the entry points that Tellalor's cFTD2xx
+ * reaches from Ulpbt's FtcSpiImpl. It emulates one FT2232 (serials FTSIM01A / FTSIM01B, present while
  * the environment variable ULPBT_DEVICE_PORT names the stand-in device's pseudo-terminal) whose channel A,
  * in MPSSE mode, drives the SPI side of the radio:
  *  - MPSSE commands written with FT_Write are decoded (0x80 set low pins, 0x81 read low pins, 0x84/0x85

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the ACI master library acim_pinky.dll (and, through acim_sapphire.c, acim_sapphire.dll),
- * as bound by 008_Ulpbt's Ulpbt.Aci.AciDllWrapperPinky / AciDllWrapperSapphire. It emulates the ACI link to
+ * as bound by Ulpbt's Ulpbt.Aci.AciDllWrapperPinky / AciDllWrapperSapphire. It emulates the ACI link to
  * the radio: acim_init opens the stand-in device's pseudo-terminal named by the environment variable
  * ULPBT_DEVICE_PORT (and fails with 1 when there is none), keeps the slave-ready callback and calls it, from
  * its own thread, whenever a packet from the radio waits. acim_tx_rx takes a frame of a length byte and up
