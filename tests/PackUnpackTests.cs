@@ -20,7 +20,7 @@ public class PackUnpackTests
         PackUnpack.AddUlong(0x0123456789ABCDEFUL, ref content);
         PackUnpack.AddRange(new byte[] { 0xAA }, ref content);
         Assert.Equal(new byte[] { 0x01, 0x34, 0x12, 0xEF, 0xCD, 0xAB, 0x89, 0x67, 0x45, 0x23, 0x01, 0xAA }, content.ToArray());
-        Assert.Equal(new byte[] { 0x34, 0x12 }, PackUnpack.GetByteArray((ushort)0x1234));
+        Assert.Equal(new byte[] { 0x34, 0x12 }, PackUnpack.GetByteArray(0x1234));
         Assert.Equal(8, PackUnpack.GetByteArray(1UL).Length);
 
         byte[] key = { 1, 2, 3 };

@@ -366,7 +366,7 @@ namespace LEControlPanel
         public static bool GetAdvertisingType(bool advInd, bool advDirectInd, bool advDiscoverInd, bool advNonConnInd, out byte advType)
         {
             bool result = true;
-            advType = (byte)0x00;
+            advType = 0x00;
 
             // The first true flag wins. If all are false, the method returns false and advType
             // stays 0x00.
@@ -488,7 +488,7 @@ namespace LEControlPanel
             // must run before this is reached.
             int f = tb.TickFrequency;
             int retVal = tb.Value;
-            double divisionResult = (double) retVal / (double) f;
+            double divisionResult = retVal / (double) f;
             // Math.Round rounds midpoints to even. With ticks of 1250, a value of 8125 gives 6.5,
             // which rounds to 6, so the result is 7500.
             int roundedDivisionResult = (int)Math.Round(divisionResult);

@@ -168,7 +168,7 @@ namespace LEControlPanel
             options = optionsForm.LEOptions;
             tvDiscovery.Visible = options.DiscoveryViewType == DiscoveryViewType.TreeView;
             dgDiscovery.Visible = options.DiscoveryViewType == DiscoveryViewType.TableView;
-            scan = options.DiscoveryViewType == DiscoveryViewType.TreeView ? (IScanViewController)scanTree : scanGrid;
+            scan = options.DiscoveryViewType == DiscoveryViewType.TreeView ? scanTree : scanGrid;
             Debugging.LogLevel = options.LogLevel;
             api.SetLogLevel((int)options.LogLevel);
         }
@@ -230,7 +230,7 @@ namespace LEControlPanel
                 {
                     list.SelectedIndex = 0;
                 }
-                prompt.Controls.AddRange(new Control[] { items == null ? (Control)text : list, ok, cancel });
+                prompt.Controls.AddRange(new Control[] { items == null ? text : list, ok, cancel });
                 prompt.AcceptButton = ok;
                 prompt.CancelButton = cancel;
                 if (prompt.ShowDialog(this) != DialogResult.OK)

@@ -97,16 +97,16 @@ namespace LEControlPanel
         {
             get { return (int)numLatency.Value; }
             // Latency must lie within 0..499, or the control throws.
-            set { numLatency.Value = (decimal)value; }
+            set { numLatency.Value = value; }
         }
 
         private void InitializeLatency()
         {
-            numLatency.Minimum = (decimal)latencyMin;
-            numLatency.Maximum = (decimal)latencyMax;
-            numLatency.Increment = (decimal)latencyIncrement;
+            numLatency.Minimum = latencyMin;
+            numLatency.Maximum = latencyMax;
+            numLatency.Increment = latencyIncrement;
             numLatency.DecimalPlaces = 0;
-            numLatency.Value = (decimal)latencyMin;
+            numLatency.Value = latencyMin;
         }
         #endregion
 
@@ -121,7 +121,7 @@ namespace LEControlPanel
         {
             get { return (int)numSupervisionTimeout.Value; }
             // Must lie within 100..32000 ms, or the control throws.
-            set { numSupervisionTimeout.Value = (decimal)value; }
+            set { numSupervisionTimeout.Value = value; }
         }
 
         private void InitializeSupervisionTimeout()

@@ -1098,8 +1098,8 @@ namespace Obnodor
         {
             // Interval and window are sent as doubles in milliseconds; the scan type is sent as
             // its enum integer.
-            var scanIntervalPair = new KeyValuePair<object, object>("scanInterval", (double)scanParameters.ScanIntervalMs);
-            var scanWindowPair = new KeyValuePair<object, object>("scanWindow", (double)scanParameters.ScanWindowMs);
+            var scanIntervalPair = new KeyValuePair<object, object>("scanInterval", scanParameters.ScanIntervalMs);
+            var scanWindowPair = new KeyValuePair<object, object>("scanWindow", scanParameters.ScanWindowMs);
             var scanTypePair = new KeyValuePair<object, object>("scanType", (int)scanParameters.ScanType);
             var scanParams = new PythonDictionary();
             scanParams.Add(scanIntervalPair);

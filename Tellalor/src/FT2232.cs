@@ -110,36 +110,36 @@ namespace Tellalor
             public const UInt32 FT_BAUD_921600 = 921600;
 
             // Word Lengths
-            public const byte FT_BITS_8 = (byte)8;
-            public const byte FT_BITS_7 = (byte)7;
-            public const byte FT_BITS_6 = (byte)6;
-            public const byte FT_BITS_5 = (byte)5;
+            public const byte FT_BITS_8 = 8;
+            public const byte FT_BITS_7 = 7;
+            public const byte FT_BITS_6 = 6;
+            public const byte FT_BITS_5 = 5;
 
             // Stop Bits
-            public const byte FT_STOP_BITS_1 = (byte)0;
-            public const byte FT_STOP_BITS_1_5 = (byte)1;
-            public const byte FT_STOP_BITS_2 = (byte)2;
+            public const byte FT_STOP_BITS_1 = 0;
+            public const byte FT_STOP_BITS_1_5 = 1;
+            public const byte FT_STOP_BITS_2 = 2;
 
             // Parity
-            public const byte FT_PARITY_NONE = (byte)0;
-            public const byte FT_PARITY_ODD = (byte)1;
-            public const byte FT_PARITY_EVEN = (byte)2;
-            public const byte FT_PARITY_MARK = (byte)3;
-            public const byte FT_PARITY_SPACE = (byte)4;
+            public const byte FT_PARITY_NONE = 0;
+            public const byte FT_PARITY_ODD = 1;
+            public const byte FT_PARITY_EVEN = 2;
+            public const byte FT_PARITY_MARK = 3;
+            public const byte FT_PARITY_SPACE = 4;
 
             // Flow Control
-            public const UInt16 FT_FLOW_NONE = (UInt16)0x0000;
-            public const UInt16 FT_FLOW_RTS_CTS = (UInt16)0x0100;
-            public const UInt16 FT_FLOW_DTR_DSR = (UInt16)0x0200;
-            public const UInt16 FT_FLOW_XON_XOFF = (UInt16)0x0400;
+            public const UInt16 FT_FLOW_NONE = 0x0000;
+            public const UInt16 FT_FLOW_RTS_CTS = 0x0100;
+            public const UInt16 FT_FLOW_DTR_DSR = 0x0200;
+            public const UInt16 FT_FLOW_XON_XOFF = 0x0400;
 
             // Purge rx and tx buffers
-            public const UInt32 FT_PURGE_RX = (UInt32)1;
-            public const UInt32 FT_PURGE_TX = (UInt32)2;
+            public const UInt32 FT_PURGE_RX = 1;
+            public const UInt32 FT_PURGE_TX = 2;
 
             // Events
-            public const UInt32 FT_EVENT_RXCHAR = (UInt32)1;
-            public const UInt32 FT_EVENT_MODEM_STATUS = (UInt32)2;
+            public const UInt32 FT_EVENT_RXCHAR = 1;
+            public const UInt32 FT_EVENT_MODEM_STATUS = 2;
 
             // Flags for FT_ListDevices
             public const UInt32 FT_LIST_NUMBER_ONLY = 0x80000000;
@@ -157,7 +157,7 @@ namespace Tellalor
             public const UInt32 FT_DEFAULT_TX_TIMEOUT = 300; // ms
 
             // Port Handle
-            private UInt32 m_hPort = (UInt32)0;
+            private UInt32 m_hPort = 0;
 
             // FTD2xx DLL
             #region "DLL ENTRY POINT FUNCTIONS"
@@ -1072,9 +1072,9 @@ namespace Tellalor
                 // Two-byte language code followed by a NUL terminator, as the native call expects
                 // a C string.
                 Byte[] language = new Byte[3];
-                language[0] = (Byte)0x045;
-                language[1] = (Byte)0x04E;
-                language[2] = (Byte)0x000;
+                language[0] = 0x045;
+                language[1] = 0x04E;
+                language[2] = 0x000;
 
                 fixed (Byte* pDevName = DevName)
                 {
@@ -1541,9 +1541,9 @@ namespace Tellalor
                 Byte[] DevName = new Byte[100];
                 // Two-byte language code plus a NUL terminator, built the same way as for I2C.
                 Byte[] language = new Byte[3];
-                language[0] = (Byte)0x045;
-                language[1] = (Byte)0x04E;
-                language[2] = (Byte)0x000;
+                language[0] = 0x045;
+                language[1] = 0x04E;
+                language[2] = 0x000;
 
                 fixed (Byte* pDevName = DevName)
                 {
@@ -1780,7 +1780,7 @@ namespace Tellalor
 
                 fixed (Byte* pDLLver = DLLver)
                 {
-                    ftStatus = (cFTCJTAG.FTC_STATUS)JTAG_GetDllVersion(pDLLver, (UInt32)DLLver.Length);
+                    ftStatus = JTAG_GetDllVersion(pDLLver, (UInt32)DLLver.Length);
                 }
 
                 System.Text.ASCIIEncoding ascii = new System.Text.ASCIIEncoding();

@@ -41,7 +41,7 @@ namespace Ulpbt
         #endregion
         
         #region Fields
-        private const ushort defaultServerRxMtu = (ushort)AttPacket.attMtu;
+        private const ushort defaultServerRxMtu = AttPacket.attMtu;
         private IL2cap l2cap;
         private ISduTimer sduTimer;
         private IAttDb attDb;

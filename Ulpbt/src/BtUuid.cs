@@ -102,7 +102,7 @@ namespace Ulpbt
 		/// <summary>
 		/// Default constructor. Initializes to zero.
 		/// </summary>
-		public BtUuid() : this((ushort)0)
+		public BtUuid() : this(0)
 		{
 		}
 

@@ -16,14 +16,14 @@ namespace Ulpbt
 
     public class FtcSpiImpl : SpiDevice, Spi
     {
-        private const byte PIN_SCK = (byte)((int)1 << 0);
-        private const byte PIN_MOSI = (byte)((int)1 << 1); //AKA SI
-        private const byte PIN_MISO = (byte)((int)1 << 2);
-        private const byte PIN_CS = (byte)((int)1 << 3);
-        private const byte PIN_SINT = (byte)((int)1 << 4);
-        private const byte PIN_RESET = (byte)((int)1 << 5);
-        private const byte PIN_PROG = (byte)((int)1 << 6);
-        private const byte PIN_DEBUG = (byte)((int)1 << 7);
+        private const byte PIN_SCK = 1 << 0;
+        private const byte PIN_MOSI = 1 << 1; //AKA SI
+        private const byte PIN_MISO = 1 << 2;
+        private const byte PIN_CS = 1 << 3;
+        private const byte PIN_SINT = 1 << 4;
+        private const byte PIN_RESET = 1 << 5;
+        private const byte PIN_PROG = 1 << 6;
+        private const byte PIN_DEBUG = 1 << 7;
         private const byte DIRECTION = PIN_SCK | PIN_MOSI | PIN_CS | PIN_RESET | PIN_PROG;
         internal FT2232 ft2232;
 

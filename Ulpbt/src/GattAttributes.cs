@@ -185,7 +185,7 @@ namespace Ulpbt
                 // The cast to WbAddress chooses which equality operator is used for the null
                 // comparison. With a null address the getter returns null, and that null is what
                 // gets serialized.
-                if (_reconnectionAddress != (WbAddress)null)
+                if (_reconnectionAddress != null)
                 {
                     return _reconnectionAddress.GetAddressBytes();
                 }

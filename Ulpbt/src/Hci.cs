@@ -200,7 +200,7 @@ namespace Ulpbt
                 // Longer requests get a 10% margin, and the cast truncates toward zero. For
                 // example, 1000 becomes 1100 and 1234 becomes 1357. Anything at or below 500 ms
                 // falls back to the 500 ms floor.
-                threshold = (int)((double)newTime * 1.1);
+                threshold = (int)(newTime * 1.1);
             }
             else
             {
@@ -1761,7 +1761,7 @@ namespace Ulpbt
         {
             HciCmdPacket hciPacket = NrfBuildConfigWindowLimit(windowLimit, autoOffCount, droppedPktThreshold);
             driver.WriteCmd(hciPacket.GetPacket());
-            HciCommandCompleteEvent rspCmdCompleteEvent = WaitAndCheckCmdCompleteEvent((btle_cmd_opcode_t)(btle_cmd_opcode_t.NRF_CMD_CFG_WINDOW_LIMIT));
+            HciCommandCompleteEvent rspCmdCompleteEvent = WaitAndCheckCmdCompleteEvent(btle_cmd_opcode_t.NRF_CMD_CFG_WINDOW_LIMIT);
             return rspCmdCompleteEvent;
         }
 
@@ -1780,7 +1780,7 @@ namespace Ulpbt
             nrf_cmd_param_config_window_limit_t setupWindowSlipCmd = new nrf_cmd_param_config_window_limit_t();
             // Window limit, auto-off count and dropped-packet threshold are passed through without
             // checks.
-            setupWindowSlipCmd.opcode = (btle_cmd_opcode_t)(btle_cmd_opcode_t.NRF_CMD_CFG_WINDOW_LIMIT);
+            setupWindowSlipCmd.opcode = btle_cmd_opcode_t.NRF_CMD_CFG_WINDOW_LIMIT;
             setupWindowSlipCmd.limit = windowLimit;
             setupWindowSlipCmd.auto_off_count = autoOffCount;
             setupWindowSlipCmd.dropped_pkt_threshold = droppedPktThreshold;
@@ -1817,7 +1817,7 @@ namespace Ulpbt
         public HciCmdPacket NrfBuildConfigRssi(ushort connectionHandle, nrf_rssi_mode_t rssiMode, byte skipCount, byte thresholdDbm)
         {
             nrf_cmd_param_config_rssi_t configRssiCmd = new nrf_cmd_param_config_rssi_t();
-            configRssiCmd.opcode = (btle_cmd_opcode_t)(btle_cmd_opcode_t.NRF_CMD_CFG_RSSI);
+            configRssiCmd.opcode = btle_cmd_opcode_t.NRF_CMD_CFG_RSSI;
             // The handle, mode, skip count and threshold are passed through unvalidated.
             configRssiCmd.connection_handle = connectionHandle;
             configRssiCmd.mode = rssiMode;

@@ -107,7 +107,7 @@ namespace Ulpbt
             byte[] devicePacket = new byte[frameLength];
 
             //populate the fields
-            Array.Copy(hciPacket, devicePacket, (int)frameLength);
+            Array.Copy(hciPacket, devicePacket, frameLength);
 
             return devicePacket;
         }

@@ -118,7 +118,7 @@ namespace Ulpbt
 
         private void parseIdentifier(byte[] packet)
         {
-            Identifier = (byte)packet[identifierIndex];
+            Identifier = packet[identifierIndex];
         }
 
         private void parseLength(byte[] packet)

@@ -106,7 +106,7 @@ namespace Ulpbt
             SmpPairingRequest request = new SmpPairingRequest();
             request.IoCapability = ioCapability;
             request.OobDataPresent = oobPresent ? SmpOobDataPresent.OobAuthDataPresent : SmpOobDataPresent.OobAuthDataNotPresent;
-            request.AuthRequirements = (SmpAuthRequirements)((bond ? SmpAuthRequirements.Bonding : 0) | (mitm ? SmpAuthRequirements.MitmNoBonding : 0));
+            request.AuthRequirements = (bond ? SmpAuthRequirements.Bonding : 0) | (mitm ? SmpAuthRequirements.MitmNoBonding : 0);
             request.MaximumEncryptionSize = MaximumEncryptionKeySize;
             request.ResponderKeyDistribution = bond ? SmpKeyDistribution.EncKey : 0;
             SmpPairingResponse response = exchange(request) as SmpPairingResponse;

@@ -1060,7 +1060,7 @@ namespace UlpbtUtils
             // Clears the bit with value 1 before setting the bit with value 2; the two masks touch
             // different bits, so their order does not change the result.
             address[randStaticAddrByte] &= unchecked((byte)~(bit1));
-            address[randStaticAddrByte] |= (byte)(bit0);
+            address[randStaticAddrByte] |= bit0;
 
             StringBuilder sb = new StringBuilder();
             for(int i = 0; i < 6; i++)
