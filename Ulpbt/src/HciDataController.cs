@@ -63,8 +63,6 @@ namespace Ulpbt
         private int packetsSentCounter = 0;
         private int bytesSentCounter = 0;
         private int bytesReceivedCounter = 0;
-        private int previousPacketsReceivedCounter = 0;
-        private int previousPacketsSentCounter = 0;
         private bool doSendVariableLengthPackets = true;
         private bool doSendDataPacket = true;
         private HciDriver driver = null;
@@ -695,10 +693,6 @@ namespace Ulpbt
             dataThroughputEvent.DataPacketsReceived = packetsReceivedCounter;
             dataThroughputEvent.DataPacketsSent = packetsSentCounter;
             dataThroughputEvent.TimeIntervalMs = DataThroughputEventIntervalMs;
-
-            // Store values for next time around
-            this.previousPacketsReceivedCounter = packetsReceivedCounter;
-            this.previousPacketsSentCounter = packetsSentCounter;
 
             // Clear counters for next time interval
             this.ClearCounters();
