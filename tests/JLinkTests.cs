@@ -59,7 +59,7 @@ public class JLinkTests
 
             Assert.Equal(-1, JLinkArmImport.JLINKARM_EMU_SelectByUSBSN(600000999));
             Assert.Equal(0, JLinkArmImport.JLINKARM_EMU_SelectByUSBSN(serial));
-            Assert.Null(JLinkArmImport.JLINKARM_Open());
+            Assert.Equal(IntPtr.Zero, JLinkArmImport.JLINKARM_Open());
             Assert.Equal(0, JLinkArmImport.JLINKARM_TIF_Select(1));
             JLinkArmImport.JLINKARM_SetSpeed(4000);
             Assert.Equal(0, JLinkArmImport.JLINKARM_Connect());
@@ -109,6 +109,9 @@ public class JLinkTests
 
             JLinkArmImport.JLINKARM_Close();
             Assert.Equal(0, JLinkArmImport.JLINKARM_IsConnected());
+            // The library keeps its error text: it is read, not freed.
+            Attach(serial, false);
+            Assert.Equal("The selected emulator is not connected", Marshal.PtrToStringAnsi(JLinkArmImport.JLINKARM_Open()));
         }
         finally
         {

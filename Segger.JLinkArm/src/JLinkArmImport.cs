@@ -56,10 +56,11 @@ namespace Segger.JLinkArm
 
 
         /// <summary>
-        /// With Cdecl the caller clears the arguments from the stack after each call.
+        /// With Cdecl the caller clears the arguments from the stack after each call. The error text
+        /// belongs to the library (Marshal.PtrToStringAnsi reads it); zero means success.
         /// </summary>
         [DllImport(JLinkArmImport.dllName, CallingConvention = CallingConvention.Cdecl)]
-        public static extern string JLINKARM_Open();
+        public static extern IntPtr JLINKARM_Open();
 
         [DllImport(JLinkArmImport.dllName, CallingConvention = CallingConvention.Cdecl)]
         public static extern void JLINKARM_Close();

@@ -12,7 +12,7 @@
  * The core runs or is halted: Reset leaves it halted after the reset delay, Go runs it.
  * The JTAG pins TMS and TCK keep the level last set.
  * EMU_GetList fills entries of 8 bytes: the serial number, then the host interface (1 = USB).
- * Errors are negative results (Open returns an error text, NULL on success).
+ * Errors are negative results (Open returns its own static error text, NULL on success).
  * nrfjprog.c includes this file (with JLINK_API defined static) for the same probes and targets.
  */
 #include <fcntl.h>
@@ -235,7 +235,7 @@ JLINK_API void JLINKARM_Close(void)
 	jl_connected = 0;
 }
 
-JLINK_API char *JLINKARM_Open(void)
+JLINK_API const char *JLINKARM_Open(void)
 {
 	uint32_t list[JL_MAX_PROBES];
 	uint32_t sn;
@@ -243,11 +243,11 @@ JLINK_API char *JLINKARM_Open(void)
 	if (jl_have_selection)
 	{
 		if (!jl_attached(jl_selected_sn))
-			return strdup("The selected emulator is not connected");
+			return "The selected emulator is not connected";
 		sn = jl_selected_sn;
 	}
 	else if (n == 0)
-		return strdup("No emulator found");
+		return "No emulator found";
 	else
 		sn = list[0];
 	if (jl_fd >= 0 && jl_open_sn == sn)
@@ -255,7 +255,7 @@ JLINK_API char *JLINKARM_Open(void)
 	JLINKARM_Close();
 	jl_fd = jl_open_image(sn);
 	if (jl_fd < 0)
-		return strdup("Could not open the target memory");
+		return "Could not open the target memory";
 	if (jl_open_sn != sn)
 		jl_nregs = 0;
 	jl_open_sn = sn;

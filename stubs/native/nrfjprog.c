@@ -115,7 +115,7 @@ uint32_t enum_usb_emu_serial_numbers(uint32_t *serial_numbers, uint32_t serial_n
 
 uint32_t select_emu(uint32_t serial_number, uint32_t speed_in_khz)
 {
-	char *error;
+	const char *error;
 	if (!dll_open)
 		return JLINKARM_DLL_NOT_OPEN;
 	if (speed_in_khz < 125 || speed_in_khz > 12000)
@@ -124,10 +124,7 @@ uint32_t select_emu(uint32_t serial_number, uint32_t speed_in_khz)
 		return EMULATOR_COULD_NOT_BE_OPENED;
 	error = JLINKARM_Open();
 	if (error)
-	{
-		free(error);
 		return EMULATOR_COULD_NOT_BE_OPENED;
-	}
 	JLINKARM_TIF_Select(1);
 	JLINKARM_SetSpeed(speed_in_khz);
 	if (JLINKARM_Connect() != 0)
