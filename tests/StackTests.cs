@@ -145,6 +145,9 @@ char 2A00 read ""Lock""
         using (var link = new Link())
         {
             link.Connect("C00000000001", 1);
+            // An L2cap of another connection on the same driver takes none of this one's data.
+            var otherConnection = new List<L2capSdu>();
+            new L2cap((ushort)(link.Handle + 1), link.Driver, link.Data).AttEvent += otherConnection.Add;
             var custom = new BtUuid("3E5D0001-8F2C-4B7A-9A1E-0C5A1B2C3D4E");
             var services = link.Gatt.DiscoverAllPrimaryServices(new HandleRange(1, 0xFFFF)).Cast<GattPrimaryService>().ToList();
             Assert.Equal(new[] { new BtUuid(0x1800), custom }, services.Select(s => s.ServiceGroupUuid));
@@ -175,6 +178,7 @@ char 2A00 read ""Lock""
                 Thread.Sleep(50);
             }
             Assert.Equal(new byte[] { 0x2A }, Assert.Single(notified).AttributeValue);
+            Assert.Empty(otherConnection);
         }
     }
 

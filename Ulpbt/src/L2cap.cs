@@ -73,6 +73,9 @@ namespace Ulpbt {
         }
 
         private void hciDriver_hciData(byte[] packet, HciDataPacket dataPacket) {
+            if (dataPacket.GetConnectionId() != connectionId) {
+                return;
+            }
             byte[] data = dataPacket.GetData();
             L2capSdu l2capSdu = L2capSduFactory.Instantiate(data);
             if (l2capSdu is AttPacket) {
