@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using UlpbtUtils;
 using Xunit;
@@ -22,6 +24,22 @@ public class AccessorMethodsTests
         box.Text = "fast";
         Assert.False(AccessorMethods.GetDoubleValue(box, out value));
         Assert.Throws<ArgumentException>(() => AccessorMethods.CheckGetResult(false, "Scan Interval"));
+
+        // A comma culture shows a comma, and the value still reads back; SDK versions compare as numbers.
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            AccessorMethods.SetDoubleValue(box, 7.5, "0.###");
+            Assert.Equal("7,5", box.Text);
+            Assert.True(AccessorMethods.GetDoubleValue(box, out value));
+            Assert.Equal(7.5, value);
+            Assert.Equal("nRF8001 SDK v2.0", AccessorMethods.GetHighestVersionSdkDirectory(new[] { "nRF8001 SDK v1.10", "nRF8001 SDK v2.0" }));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -40,8 +40,8 @@ namespace UlpbtUtils
                     text = text.Trim();
                     text = text.Replace(',', '.');
                     // Any parse failure is logged and returns false instead of throwing.
-                    double.Parse(text, NumberStyles.Float);
-                    value = double.Parse(text);
+                    double.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
+                    value = double.Parse(text, CultureInfo.InvariantCulture);
                     success = true;
                 }
                 catch (Exception ex)
@@ -1021,7 +1021,7 @@ namespace UlpbtUtils
                 {
                     double doubleVersion = 0.0;
                     string sDoubleVersion = match.Groups[1].Value;
-                    bool isDouble = Double.TryParse(sDoubleVersion, out doubleVersion);
+                    bool isDouble = Double.TryParse(sDoubleVersion, NumberStyles.Float, CultureInfo.InvariantCulture, out doubleVersion);
                     if (isDouble)
                     {
                         // Strictly greater, so the first of equal versions wins, and a version of
