@@ -63,6 +63,13 @@ public class MasterEmulatorTests : IDisposable
     {
         Assert.False(emulator.IsOpen);
         Assert.ThrowsAny<Exception>(() => emulator.DiscoverDevices(1));
+
+        // A longer file left in the temp folder is replaced whole by the engine.
+        var name = typeof(MasterEmulator).Assembly.GetName();
+        string engine = Path.Combine(Path.GetTempPath(), string.Format("{0}.{1}.{2}", name.Name, name.ProcessorArchitecture, name.Version), "emulatorlibs.dll");
+        File.AppendAllText(engine, "trailing bytes of an older build");
+        new MasterEmulator().Close();
+        Assert.Equal(typeof(MasterEmulator).Assembly.GetManifestResourceStream("Obnodor.emulatorlibs.dll").Length, new FileInfo(engine).Length);
     }
 
     [Fact]

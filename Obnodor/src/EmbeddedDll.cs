@@ -45,9 +45,8 @@ namespace Obnodor
             Stream embeddedFile = null;
             try
             {
-                // OpenOrCreate does not truncate, so a shorter resource leaves old trailing bytes
-                // in place.
-                embeddedFile = File.Open(dllPath, FileMode.OpenOrCreate);
+                // Create truncates, so no bytes of an older, longer copy stay behind.
+                embeddedFile = File.Open(dllPath, FileMode.Create);
             }
             catch (IOException)
             {
