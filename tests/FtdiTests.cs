@@ -25,6 +25,13 @@ namespace Tests
 				var serials = driver.GetDeviceSerials();
 				Assert.Single(serials);
 				RelayDevice.RunHci(driver, serials[0]);
+
+				// Opened by number and closed, the device opens again for the next access.
+				var spi = new FtcSpiImpl(new FT2232());
+				spi.Open(0);
+				spi.Close();
+				spi.Reset();
+				spi.Close();
 			}
 		}
 

@@ -344,7 +344,6 @@ namespace Ulpbt
                 if (isOpen)
                 {
                     CheckStatus(ft2232.FTD2xx.Close());
-                    deviceNumber = -1;
                     isOpen = false;
                 }
             }

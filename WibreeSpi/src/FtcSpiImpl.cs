@@ -399,9 +399,6 @@ namespace WibreeSpi
                 if (isOpen)
                 {
                     CheckStatus(ft2232.FTD2xx.Close());
-                    // Reset to -1 so a later Open() with an empty serial needs a fresh device
-                    // number.
-                    deviceNumber = -1;
                     isOpen = false;
                 }
             }
