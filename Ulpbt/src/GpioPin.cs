@@ -3,7 +3,7 @@ using System;
 namespace Ulpbt
 {
     [Flags]
-    public enum GpioPin : uint
+    public enum GpioPin : ulong
     {
         P00 = 0x00000001,
         P01 = 0x00000002,
@@ -37,10 +37,6 @@ namespace Ulpbt
         P29 = 0x20000000,
         P30 = 0x40000000,
         P31 = 0x80000000,
-        /// <summary>
-        /// A 32-bit enum only has room for P00 to P31, so P32 equals P00 and the two cannot be told
-        /// apart.
-        /// </summary>
-        P32 = 0x00000001,
+        P32 = 0x100000000,
     }
 }
